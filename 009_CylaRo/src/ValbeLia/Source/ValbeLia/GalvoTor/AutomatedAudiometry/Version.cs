@@ -1,0 +1,49 @@
+using System;
+using System.Text;
+using ValbeLia.Source.ValbeLia.AutomatedAudiometry;
+
+namespace ValbeLia.Source.ValbeLia.GalvoTor.AutomatedAudiometry
+{
+    public class Version : IVersion
+    {
+        /// <summary>
+        /// Get/Set
+        /// </summary>
+        public DateTime CalDate { get; set; }
+
+        /// <summary>
+        /// Get/Set
+        /// </summary>
+        string IVersion.Version { get; set; }
+
+        /// <summary>
+        /// Get/Set
+        /// </summary>
+        public string SerialNumber { get; set; }
+
+        /// <summary>
+        /// Get/Set
+        /// </summary>
+        public string Model { get; set; }
+
+        /// <summary>
+        /// ToString
+        /// </summary>
+        /// <returns></returns>
+        public override string ToString()
+        {
+            // Produces "Model,SerialNumber,1,CalDate"; the third field is always the literal 1,
+            // not the explicit IVersion.Version value, and CalDate is formatted with the current
+            // culture.
+            var sb = new StringBuilder();
+            sb.Append(Model);
+            sb.Append(",");
+            sb.Append(SerialNumber);
+            sb.Append(",");
+            sb.Append(1);
+            sb.Append(",");
+            sb.Append(CalDate);
+            return sb.ToString();
+        }
+    }
+}
