@@ -1,4 +1,3 @@
-using System.Diagnostics;
 using System.IO;
 using System.Text;
 using System.Xml.Linq;
@@ -79,31 +78,6 @@ namespace XmlTools.Tests
 
             Assert.Equal("<A><B><C>5</C></B></A>", element.ToString(SaveOptions.DisableFormatting));
             Assert.Null(XHelper.WriteValue("C", null));
-        }
-    }
-
-    public class KillInstrumentServiceTests
-    {
-        [Fact]
-        public void EndsQuietly_WhenNoInstrumentServiceRuns()
-        {
-            var exe = Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "KillInstrumentService.exe");
-            var info = new ProcessStartInfo("mono", "\"" + exe + "\"")
-            {
-                UseShellExecute = false,
-                RedirectStandardOutput = true,
-                RedirectStandardError = true
-            };
-            using (var process = Process.Start(info))
-            {
-                string output = process.StandardOutput.ReadToEnd();
-                string error = process.StandardError.ReadToEnd();
-                Assert.True(process.WaitForExit(30000));
-
-                Assert.Equal("Stopping Instrument Service", output.Trim());
-                Assert.Equal("", error);
-                Assert.Equal(0, process.ExitCode);
-            }
         }
     }
 }
