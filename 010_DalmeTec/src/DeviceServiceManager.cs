@@ -22,7 +22,7 @@ namespace DalmeTec
         // ReSharper disable once InconsistentNaming
         // ReSharper disable once UnusedAutoPropertyAccessor.Local
         private string ServiceUri { get; }
-        private const string CylaRoName = "IXTADOR Device Service";
+        private const string CylaRoName = "CylaRo";
         private ServiceHost _serviceHost;
 
         public DeviceServiceManager()

@@ -1,4 +1,3 @@
-using SA_Single_Patient_Test;
 
 using System;
 

@@ -37,7 +37,7 @@ namespace ValbeLia.DorbeNex.Domain.Model
 
         public static readonly MultiHzProbeTone Hz450 = new MultiHzProbeTone("Hz450", Resources.Hz450);
 
-        public static readonly MultiHzProbeTone Hz500 = new MultiHzProbeTone("Hz50", Resources.Hz500);
+        public static readonly MultiHzProbeTone Hz500 = new MultiHzProbeTone("Hz500", Resources.Hz500);
 
         public static readonly MultiHzProbeTone Hz550 = new MultiHzProbeTone("Hz550", Resources.Hz550);
 

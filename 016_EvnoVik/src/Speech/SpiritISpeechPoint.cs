@@ -1,4 +1,4 @@
-using EvnoVik.Utilities;
+using ZALNERO.Common.XmlTools;
 using System.Collections.Generic;
 using System.Xml;
 

@@ -1,4 +1,4 @@
-using EvnoVik.Utilities;
+using ZALNERO.Common.XmlTools;
 using System.Xml;
 
 namespace EvnoVik.Speech

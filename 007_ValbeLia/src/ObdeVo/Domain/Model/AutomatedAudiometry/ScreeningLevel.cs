@@ -1,4 +1,3 @@
-using ValbeLia.ObdeVo.Domain.Model.Measurement;
 using ValbeLia.ObdeVo.Framework;
 using ValbeLia.GaldaLin.Properties;
 using System;

@@ -1,0 +1,10 @@
+namespace EvnoVik
+{
+    /// <summary>
+    /// Kind of audiometry test; a chart tag starting with a test type's name belongs to that test.
+    /// </summary>
+    public enum AudTestType
+    {
+        Weber
+    }
+}
