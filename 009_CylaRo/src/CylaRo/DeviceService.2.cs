@@ -13,8 +13,6 @@ using System.Threading.Tasks;
 using System.Xml;
 using System.Xml.Linq;
 using CommonInterfaceDefs.SpiritII;
-using CylaRo.Interfaces.AutomatedAudiometry;
-using Ixtador.Spirit.ClinicInformation;
 using SyveVan;
 using CylaRo.AutomatedAudiometry;
 using ValbeLia.ObdeVo.Util;
@@ -23,19 +21,18 @@ using ValbeLia.PublicInterface;
 using ValbeLia.Source.ValbeLia.AutomatedAudiometry;
 using ValbeLia.SpiritDeviceConnector.Instruments.DeviceConnection;
 using ZALNERO.Common.CommonTools.CollectionTools;
-using ZALNERO.Common.GeneralHardware.Auxiliary;
+using ZALNERO.Common.XmlTools;
 using Ionic.Zip;
 using NLog;
 using PackageInstall;
 using EvnoVik;
-using EvnoVik.Utilities;
 
 namespace CylaRo
 {
 	[ServiceBehavior(IncludeExceptionDetailInFaults = true, ConcurrencyMode = ConcurrencyMode.Multiple,
 		InstanceContextMode = InstanceContextMode.Single)]
 	[CallbackBehavior(IncludeExceptionDetailInFaults = true, ConcurrencyMode = ConcurrencyMode.Multiple)]
-	public class DeviceService : IDeviceService, IRemoteAutomatedAudiometry, IRemoteAutomatedAudiometryCallbacks, IIxtadorWcfDiscovery
+	public partial class DeviceService : IDeviceService, IRemoteAutomatedAudiometry, IRemoteAutomatedAudiometryCallbacks, IIxtadorWcfDiscovery
 	{
 		#region Fields
 		private ServiceHost serviceHost;
@@ -126,14 +123,6 @@ namespace CylaRo
 
 		public readonly AutoResetEvent StartupComplete = new AutoResetEvent(false);
 
-		#region Constructor
-		public DeviceService()
-		{
-			ServiceUri = "net.pipe://localhost/CylaRo/Service";
-			_clientDictionary = new Dictionary<string, ClientInformation>();
-		}
-		#endregion
-
 		private string ServiceUri { get; }
 
 		public bool OpenSucceeded { get; set; }
@@ -144,6 +133,8 @@ namespace CylaRo
 		{
 			Log.Info("Service Start().");
 			Console.WriteLine($"{nameof(DeviceService)} starting...");
+
+			ixtadorDriverService?.StartServiceHost();
 
 			OpenSucceeded = false;
 
@@ -244,9 +235,12 @@ namespace CylaRo
 			Log.Info("Service Stop().");
 			Console.WriteLine($"{nameof(DeviceService)} stopping...");
 
+			ixtadorDriverService?.StopServiceHost();
+
 			try
 			{
 				Configuration.Save();
+				NotifyClientsOnClosing();
 				_automatedAudiometry?.Dispose();
 				StopPackageTimer();
 				StopDevices();
@@ -1713,7 +1707,7 @@ namespace CylaRo
 
 							// Remove embedded TEC data from TympStar Pro reports that is
 							// identified by the "WbTympDataSet" node
-							var removeNode = documentElement?.SelectSingleNode("Session/TestDataSet/WbTympDataSet");
+							var removeNode = XmlHelper.SelectSingleNode(documentElement, "Session/TestDataSet/WbTympDataSet");
 							if (removeNode != null)
 							{
 								removeNode.ParentNode?.RemoveChild(removeNode);
@@ -2033,8 +2027,9 @@ namespace CylaRo
 		{
 			try
 			{
-                _remoteAaCallbacks = GetCallbackChannel<IRemoteAutomatedAudiometryCallbacks>();
-                return _automatedAudiometry.RequestConnect(clientId);
+                var result = _automatedAudiometry.RequestConnect(clientId);
+                if (result == 0) _remoteAaCallbacks = GetCallbackChannel<IRemoteAutomatedAudiometryCallbacks>();
+                return result;
 			}
 			catch (Exception ex)
 			{
@@ -2047,8 +2042,9 @@ namespace CylaRo
 		{
 			try
 			{
-                _remoteAaCallbacks = GetCallbackChannel<IRemoteAutomatedAudiometryCallbacks>();
-                return _automatedAudiometry.RequestConnectEx(clientId, device);
+                var result = _automatedAudiometry.RequestConnectEx(clientId, device);
+                if (result == 0) _remoteAaCallbacks = GetCallbackChannel<IRemoteAutomatedAudiometryCallbacks>();
+                return result;
 			}
 			catch (Exception ex)
 			{
@@ -2255,10 +2251,10 @@ namespace CylaRo
 
 		private void FilesFromDeviceTask(string zipFileName)
 		{
-			var exportFiles = new List<string>();
 			var deviceIds = GetKnownDevices();
 			foreach (var device in deviceIds)
 			{
+				var exportFiles = new List<string>();
 				try
 				{
 					var spiritDeviceSource = _spiritDevices.Find(x => x.Instrument == device);
@@ -2520,10 +2516,10 @@ namespace CylaRo
 					return;
 				}
 
-				// remove all device Ids, just like RAA service
+				// remove all device Ids, just like RAA service; deviceId itself is left to the check below
 				client.Instruments.ForEach(d =>
 				{
-					_deviceIds.Remove(d);
+					if (d != deviceId) _deviceIds.Remove(d);
 				});
 
 				// let listeners know it has been disconnected

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using NLog;
 
 using CylaRo.Properties;
@@ -7,14 +8,15 @@ using Topshelf;
 
 namespace CylaRo
 	{
-    class DeviceService
+    partial class DeviceService
         {
-        static readonly Logger Log = LogManager.GetCurrentClassLogger();
-
         readonly PcDeviceBase ixtadorDriverService;
 
         public DeviceService()
             {
+            ServiceUri = "net.pipe://localhost/CylaRo/Service";
+            _clientDictionary = new Dictionary<string, ClientInformation>();
+
             // Type name comes from settings; it must be assembly-qualified if the type is outside
             // this assembly, or GetType returns null.
             string imp = Settings.Default.ixtadorImplementationClass;
@@ -30,16 +32,6 @@ namespace CylaRo
             // service runs with no host.
             if (impType != null)
                 ixtadorDriverService = (PcDeviceBase)Activator.CreateInstance(impType, param);
-            }
-
-        public void Start()
-            {
-            ixtadorDriverService?.StartServiceHost();
-            }
-
-        public void Stop()
-            {
-            ixtadorDriverService?.StopServiceHost();
             }
         }
 	}

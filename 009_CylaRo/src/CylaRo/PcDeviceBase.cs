@@ -392,7 +392,6 @@ namespace CylaRo
 
             //This is important so that we know we are done.
             callback.PcTransferComplete(guid);
-            callback.PcTransferComplete(guid);
             Log.Info("Method Exit: DeviceRequestSessionTransfer");
         }
 
@@ -411,7 +410,7 @@ namespace CylaRo
             try
             {
                 var xml = new XmlDocument();
-                var patientFolder = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\ValbeLia\IXTADOR Instrument Service\PatientList\";
+                var patientFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "ValbeLia", "IXTADOR Instrument Service", "PatientList") + Path.DirectorySeparatorChar;
                 var deviceString = string.Empty;
                 // Ids 1-3 and 4-6 share a list, giving three files in all.
                 switch (deviceId)
@@ -619,6 +618,6 @@ namespace CylaRo
                 return default(T);
             }
         }
-        public virtual void Dispose() { }
+        public virtual void Dispose() => StopServiceHost();
     }
 }

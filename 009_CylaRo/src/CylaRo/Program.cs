@@ -12,7 +12,6 @@ using NLog.Layouts;
 using NLog.Targets;
 
 using Topshelf;
-using Topshelf.Hosts;
 using Topshelf.Logging;
 
 namespace CylaRo
@@ -21,7 +20,7 @@ namespace CylaRo
     {
         static LogWriter Log;
 
-        const string CompanyFolderName = "Sellelio-Velritec";
+        const string CompanyFolderName = "ValbeLia";
         const string CylaRoName = "CylaRo";
         const string LogFolder = @"IXTADOR Instrument Service\Logs";
         const string StandardLayout =
@@ -34,7 +33,7 @@ namespace CylaRo
 
 		static readonly string ProgramDataFolder = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
         static readonly string LogFilePath = Path.Combine(ProgramDataFolder, CompanyFolderName, LogFolder);
-        static readonly LogFactory LogFactory = new LogFactory();
+        static readonly LogFactory LogFactory = LogManager.LogFactory;
 
         /// <summary>
         /// This folder differs from CompanyFolderName, so configuration and logs live under

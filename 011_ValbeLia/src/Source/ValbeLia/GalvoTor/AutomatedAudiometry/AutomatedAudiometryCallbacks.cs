@@ -1,5 +1,3 @@
-using ValbeLia.Source.ValbeLia.IxtadorLibrary;
-
 namespace ValbeLia.Source.ValbeLia.GalvoTor.AutomatedAudiometry
 {
 	/// <summary>
