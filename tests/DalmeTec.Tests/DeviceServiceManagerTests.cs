@@ -40,9 +40,11 @@ namespace DalmeTec.Tests
         [Fact]
         public void StartAndStopDeviceService_StartAndStopTheInstalledDeviceService()
         {
-            // Until CylaRo runs, a console program of the project is installed as the device
-            // service "CylaRo": the Topshelf stand-in's install record is the program's path.
-            File.WriteAllText(Path.Combine(records, "CylaRo"), Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DalmeTec.exe"));
+            // The device service installs itself as Program does, with "CylaRo.exe install".
+            var install = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("mono",
+                "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "CylaRo.exe") + "\" install") { UseShellExecute = false });
+            Assert.True(install.WaitForExit(60000));
+            Assert.Equal(0, install.ExitCode);
             var deviceService = new ServiceController("CylaRo");
 
             client.StartDeviceService();
