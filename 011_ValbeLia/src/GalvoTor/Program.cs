@@ -251,11 +251,15 @@ namespace ValbeLia.GalvoTor
                 messages.Add(Resources.NoDevicesConnectedPhrase);
             }
 
-            var viewModel = new SettingsViewModel();
+            // The date and time update is kept in the configuration, so a restart does not turn it off.
+            var viewModel = new SettingsViewModel { AutoUpdateDateTime = Configuration.Load(ConfigurationPath).AutoUpdateDateTime };
             viewModel.Init(devices, messages);
             settingsWindow = new SettingsWindow { DataContext = viewModel, Icon = SettingsViewModel.WindowIcon };
             viewModel.Close += () =>
             {
+                var config = Configuration.Load(ConfigurationPath);
+                config.AutoUpdateDateTime = viewModel.AutoUpdateDateTime;
+                config.Save();
                 RunOnDeviceService(deviceService => deviceIds.ForEach(deviceId => deviceService.UpdateDateTime(deviceId, viewModel.AutoUpdateDateTime)));
                 settingsWindow.Close();
             };

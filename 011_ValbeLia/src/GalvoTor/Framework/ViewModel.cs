@@ -54,6 +54,10 @@ namespace ValbeLia.GalvoTor.Framework
                     CommandManager.RegisterClassCommandBinding(typeof(Window), new CommandBinding(command, OnExecuted, OnCanExecute));
                 }
             }
+
+            // The buttons asked CanExecute before the window had this view model as DataContext;
+            // the requery runs once the window is shown.
+            CommandManager.InvalidateRequerySuggested();
         }
 
         private static ExecutedRoutedEventHandler FindHandler(object sender, ICommand command)
