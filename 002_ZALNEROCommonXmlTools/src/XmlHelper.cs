@@ -187,8 +187,8 @@ namespace ZALNERO.Common.XmlTools
             var names = xpath.Split('/');
             if (xpath.StartsWith("/"))
             {
-                // Index 1 skips the empty segment that comes before the leading '/'.
-                return AutoGetElementHelper(parent.OwnerDocument.DocumentElement, names, 1);
+                // Index 2 skips the empty segment before the leading '/' and the document element's own name.
+                return AutoGetElementHelper(parent.OwnerDocument.DocumentElement, names, 2);
             }
             return AutoGetElementHelper(parent, names, 0);
         }

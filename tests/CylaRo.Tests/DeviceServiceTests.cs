@@ -203,6 +203,7 @@ namespace CylaRo.Tests
             Service.Stop();
             Stopped = true;
             Assert.Equal("/srv/pdf settings", XElement.Load(configFile).Element("DevicePdfSettingsFolder").Value);
+            Assert.Equal("true", XElement.Load(configFile).Element("AutoUpdateDateTime").Value);
             Assert.True(callbacks.Has("shutdown"));
             Assert.Throws<EndpointNotFoundException>(() => client.GetKnownDevices());
             if (saved == null) File.Delete(configFile); else File.WriteAllText(configFile, saved);

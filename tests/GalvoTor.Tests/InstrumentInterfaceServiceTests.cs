@@ -1,7 +1,12 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Threading;
+using NLog;
+using NLog.Config;
+using NLog.Targets;
 using ValbeLia.GalvoTor.PublicInterface;
 using Xunit;
 
@@ -55,6 +60,28 @@ namespace GalvoTor.Tests
             finally
             {
                 File.Delete(log);
+            }
+        }
+
+        [Fact]
+        public void Connect_RegistersTheTray_SoAnInstrumentThatConnectsReachesIt()
+        {
+            var lines = new MemoryTarget { Layout = "${message}" };
+            var config = new LoggingConfiguration();
+            config.AddRuleForAllLevels(lines);
+            LogManager.Configuration = config;
+
+            new InstrumentInterfaceService(null).Connect();
+            var staging = Path.Combine(folder, "staging");
+            Directory.CreateDirectory(staging);
+            File.WriteAllText(Path.Combine(staging, "Device.txt"), "SerialNumber=AS2-17\nFirmwareVersion=2.1.0.5\nProductName=P4008\n");
+            Directory.Move(staging, Path.Combine(folder, "4008"));
+
+            var watch = Stopwatch.StartNew();
+            while (!lines.Logs.Contains("OnDeviceConnectedEx 4 AS2-17"))
+            {
+                Assert.True(watch.ElapsedMilliseconds < 10000, "the tray was not told of the connection");
+                Thread.Sleep(50);
             }
         }
     }

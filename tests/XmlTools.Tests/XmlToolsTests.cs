@@ -3,6 +3,7 @@ using System.Text;
 using System.Xml.Linq;
 using Xunit;
 using ZALNERO.Common.XmlTools;
+using ZALNERO.Common.XmlTools.Extentions;
 
 namespace XmlTools.Tests
 {
@@ -34,6 +35,21 @@ namespace XmlTools.Tests
 
             Assert.Equal("pdf", XmlHelper.ReadValue(loaded.DocumentElement, "Folder", ""));
             Assert.Equal(7, XmlHelper.ReadValue(loaded.DocumentElement, "Missing", 7));
+        }
+
+        [Fact]
+        public void WrittenValues_ReadBack_ForAnAbsolutePath_AnAttribute_AndADoubleWithDigits()
+        {
+            var doc = XmlHelper.CreateDocument("Session");
+            XmlHelper.WriteValue(doc.DocumentElement, "/Session/Visit/Date", "d1");
+            var element = new XElement("Test");
+            element.WriteValue("@Level", 20);
+            element.WriteDouble("Pi", 3.14159, 3);
+
+            Assert.Equal("d1", XmlHelper.ReadValue(doc.DocumentElement, "/Session/Visit/Date", ""));
+            Assert.Null(XmlHelper.SelectSingleNode(doc.DocumentElement, "Session"));
+            Assert.Equal(20, element.ReadValue("@Level", 0));
+            Assert.Equal("3.142", element.Element("Pi").Value);
         }
     }
 

@@ -60,6 +60,7 @@ namespace ZALNERO.Common.XmlTools.Extentions
 
         public static void WriteAttribute<T>(this XElement element, string name, T value)
         {
+            element.SetAttributeValue(name, XmlHelper.WriteValue(value));
         }
 
         public static T ReadValue<T>(this XElement element, string name, T defaultValue)
@@ -112,9 +113,8 @@ namespace ZALNERO.Common.XmlTools.Extentions
 
         public static void WriteDouble(this XElement element, string name, double value, int digits)
         {
-            // Always writes two decimals with invariant culture, for example 3.14159 becomes
-            // "3.14"; digits has no effect.
-            element.WriteValue(name, value.ToString("0.00", CultureInfo.InvariantCulture));
+            // Writes digits decimals with invariant culture, for example 3.14159 with 3 becomes "3.142".
+            element.WriteValue(name, value.ToString("F" + digits, CultureInfo.InvariantCulture));
         }
 
         public static string Namespace(this XElement element)

@@ -1867,6 +1867,8 @@ namespace CylaRo
 		{
 			try
 			{
+				Configuration.AutoUpdateDateTime = value;
+
 				if (!IsSpirit1Device(deviceId))
 				{
 					return;

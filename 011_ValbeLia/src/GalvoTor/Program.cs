@@ -74,6 +74,8 @@ namespace ValbeLia.GalvoTor
 
             LogManager.Configuration = ConfigureLogging();
             Log.Info("GalvoTor is starting");
+            // Configuration.Save writes nothing into a folder that does not exist.
+            Directory.CreateDirectory(Path.GetDirectoryName(ConfigurationPath));
 
             // The language is set before any view model is touched: their commands take their
             // texts from the resources when the type is first used.

@@ -65,7 +65,8 @@ namespace ValbeLia.GalvoTor.PublicInterface
         #region Methods
 
         /// <summary>
-        /// Opens the channel at net.pipe://localhost/CylaRo/Service and sets this program's guid.
+        /// Opens the channel at net.pipe://localhost/CylaRo/Service, sets this program's guid and
+        /// registers it for every known device.
         /// Throws when the device service can't be reached.
         /// </summary>
         public void Connect()
@@ -75,6 +76,8 @@ namespace ValbeLia.GalvoTor.PublicInterface
                 SharedStrings.BaseAddress + "/" + SharedStrings.ServiceEndpoint);
             this.deviceService = this.factory.CreateChannel();
             this.deviceService.SetInstrumentServiceGuid(this.instrumentServiceGuid);
+            // The device service tells connection changes only to registered clients.
+            this.deviceService.GetKnownDevices().ForEach(deviceId => this.deviceService.Register(this.instrumentServiceGuid, deviceId));
             Log.Info($"Connected to the device service as {this.instrumentServiceGuid}");
         }
 
