@@ -1008,14 +1008,12 @@ namespace ZALNERO.Common.XmlTools
         public static void SerializeToFile<T>(this T obj, string filePath)
         {
             var dir = Path.GetDirectoryName(filePath);
-            // A bare file name with no directory part makes the method return without writing
-            // anything.
-            if (string.IsNullOrEmpty(dir))
+            // A bare file name with no directory part is written to the current directory.
+            if (!string.IsNullOrEmpty(dir))
             {
-                return;
+                Directory.CreateDirectory(dir);
             }
 
-            Directory.CreateDirectory(dir);
             var xs = new XmlSerializer(typeof(T));
             using (var fs = new XmlTextWriter(filePath, Encoding.UTF8))
             {

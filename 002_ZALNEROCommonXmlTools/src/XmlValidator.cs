@@ -41,6 +41,7 @@ namespace ZALNERO.Common.XmlTools
 
         public bool Validate()
         {
+            isValid = true;
             try
             {
                 //Create the reader settings.
@@ -75,7 +76,7 @@ namespace ZALNERO.Common.XmlTools
             }
 
             // Reports only what the callback and the catch recorded during this call, since
-            // isValid was set to true in the constructor.
+            // isValid was set to true at its start.
             return isValid;
         }
 
@@ -208,8 +209,7 @@ namespace ZALNERO.Common.XmlTools
 
                     //Create the XmlReader object.
                     var reader = XmlReader.Create(m, sc, context);
-                    // Any exception thrown here is only traced, so valid stays true unless the
-                    // handler already reported a problem.
+                    // Any exception thrown here is traced and makes the result false.
                     while (reader.Read())
                     {
                     }
@@ -217,19 +217,22 @@ namespace ZALNERO.Common.XmlTools
             }
             catch (XmlException ex)
             {
+                valid = false;
                 Trace.WriteLine("ValidateFragment: XmlException: " + ex.Message);
             }
             catch (XmlSchemaException ex)
             {
+                valid = false;
                 Trace.WriteLine("ValidateFragment: XmlSchemaException: " + ex.Message);
             }
             catch (Exception ex)
             {
+                valid = false;
                 Trace.WriteLine("ValidateFragment: GeneralException: " + ex.Message);
             }
 
-            // False when the object is null, the schema file is missing, or at least one
-            // validation event was raised.
+            // False when the object is null, the schema file is missing or unreadable, or at least
+            // one validation event was raised.
             return valid;
         }
 
@@ -257,8 +260,7 @@ namespace ZALNERO.Common.XmlTools
                     //Add the schema to the collection.
                     var s = new StringReader(schemaString);
                     // Unlike ValidateFragment, there is no check for a missing schema; an
-                    // unreadable schema string only shows up in the trace output and leaves the
-                    // result true.
+                    // unreadable schema string is traced and makes the result false.
                     sc.Schemas.Add(XmlSchema.Read(s, null));
 
 
@@ -281,14 +283,17 @@ namespace ZALNERO.Common.XmlTools
             }
             catch (XmlException ex)
             {
+                valid = false;
                 Trace.WriteLine("ValidateFragment: XmlException: " + ex.Message);
             }
             catch (XmlSchemaException ex)
             {
+                valid = false;
                 Trace.WriteLine("ValidateFragment: XmlSchemaException: " + ex.Message);
             }
             catch (Exception ex)
             {
+                valid = false;
                 Trace.WriteLine("ValidateFragment: GeneralException: " + ex.Message);
             }
 

@@ -38,6 +38,17 @@ namespace XmlTools.Tests
         }
 
         [Fact]
+        public void SerializeToFile_WritesABareFileNameToTheCurrentFolder()
+        {
+            var name = System.Guid.NewGuid() + ".xml";
+
+            new XmlValidatorTests.Device {Serial = 5}.SerializeToFile(name);
+
+            Assert.Contains("<Serial>5</Serial>", File.ReadAllText(name));
+            File.Delete(name);
+        }
+
+        [Fact]
         public void WrittenValues_ReadBack_ForAnAbsolutePath_AnAttribute_AndADoubleWithDigits()
         {
             var doc = XmlHelper.CreateDocument("Session");
@@ -70,6 +81,29 @@ namespace XmlTools.Tests
             File.WriteAllText(file, xml);
 
             Assert.Equal(valid, XmlValidator.Validate(file, Schema));
+        }
+
+        public class Device
+        {
+            public int Serial;
+        }
+
+        [Fact]
+        public void AValidationResult_IsThisCallsOwn_AndAnUnreadableSchemaFails()
+        {
+            var schemaFile = Path.GetTempFileName();
+            File.WriteAllText(schemaFile, Schema);
+            var validFile = Path.GetTempFileName();
+            File.WriteAllText(validFile, "<Device><Serial>12</Serial></Device>");
+            var invalidFile = Path.GetTempFileName();
+            File.WriteAllText(invalidFile, "<Device><Serial>abc</Serial></Device>");
+            var validator = new XmlValidator(validFile, schemaFile);
+            Assert.False(new XmlValidator(invalidFile, schemaFile).Validate());
+
+            Assert.True(validator.Validate());
+            File.WriteAllText(schemaFile, "not a schema");
+            Assert.False(XmlValidator.ValidateFragment(new Device {Serial = 12}, schemaFile));
+            Assert.False(XmlValidator.ValidateFragmentWithSchemaString(new Device {Serial = 12}, "not a schema"));
         }
     }
 
