@@ -129,6 +129,8 @@ namespace DalmeTec
             catch (Exception ex)
             {
                 Console.WriteLine($"Caught exception while stopping {nameof(DeviceServiceManager)}: {ex}");
+                _serviceHost.Abort();
+                _serviceHost = null;
             }
             finally
             {
@@ -147,17 +149,19 @@ namespace DalmeTec
             try
             {
                 // Allows the device service 10 seconds to reach the target state; a timeout throws
-                // and is swallowed like any other failure.
+                // and is logged like any other failure.
                 TimeSpan timeout = TimeSpan.FromMilliseconds(10000);
                 ctl.Start();
                 ctl.WaitForStatus(ServiceControllerStatus.Running, timeout);
-                // Only runs on success, so the controller is not disposed when Start or
-                // WaitForStatus throws.
+            }
+            catch (Exception ex)
+            {
+                _log.Error("The device service failed to start", ex);
+            }
+            finally
+            {
                 ctl.Dispose();
             }
-            catch
-            {
-            }            
         }
 
         public void StopDeviceService()
@@ -170,14 +174,18 @@ namespace DalmeTec
             try
             {
                 TimeSpan timeout = TimeSpan.FromMilliseconds(10000);
-                // Throws if the service is not running or cannot be stopped, so a caller gets no
-                // error either way.
+                // Throws if the service is not running or cannot be stopped; the operation is
+                // one-way, so the failure is logged and the caller gets no error either way.
                 ctl.Stop();
                 ctl.WaitForStatus(ServiceControllerStatus.Stopped, timeout);
-                ctl.Dispose();
             }
-            catch
+            catch (Exception ex)
             {
+                _log.Error("The device service failed to stop", ex);
+            }
+            finally
+            {
+                ctl.Dispose();
             }
         }
     }

@@ -56,10 +56,17 @@ namespace DalmeTec.Tests
         }
 
         [Fact]
-        public void StartAndStopDeviceService_EndQuietly_WhenNoDeviceServiceIsInstalled()
+        public void StartAndStopDeviceService_EndQuietly_AndLogTheFailure_WhenNoDeviceServiceIsInstalled()
         {
+            var errors = new NLog.Targets.MemoryTarget { Layout = "${message}" };
+            var configuration = new NLog.Config.LoggingConfiguration();
+            configuration.AddRule(NLog.LogLevel.Error, NLog.LogLevel.Fatal, errors);
+            NLog.LogManager.Configuration = configuration;
+
             Assert.Null(Record.Exception(() => manager.StartDeviceService()));
             Assert.Null(Record.Exception(() => manager.StopDeviceService()));
+
+            Assert.Equal(new[] { "The device service failed to start", "The device service failed to stop" }, errors.Logs);
         }
 
         [Fact]
