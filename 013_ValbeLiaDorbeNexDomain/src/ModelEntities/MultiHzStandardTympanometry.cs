@@ -201,33 +201,33 @@ namespace ValbeLia.DorbeNex.Domain.ModelEntities
         /// </summary>
         public override bool IsEmpty => false;
 
-        public OnOff AutoSequence { get; set; }
+        public OnOff AutoSequence { get => autoSequenceProperty.Value; set => autoSequenceProperty.Value = value; }
 
-        public Pressure StartPressure { get; set; }
+        public Pressure StartPressure { get => startPresureProperty.Value; set => startPresureProperty.Value = value; }
 
-        public OnOff BaselineStatus { get; set; }
+        public OnOff BaselineStatus { get => baselineStatusProperty.Value; set => baselineStatusProperty.Value = value; }
 
         public OnOff OrigBaselineStatus { get; set; }
 
-        public GradientStatus GradientStatus { get; set; }
+        public GradientStatus GradientStatus { get => gradientStatusProperty.Value; set => gradientStatusProperty.Value = value; }
 
-        public double EarCanalVolumeOrC1 { get; set; }
+        public double EarCanalVolumeOrC1 { get => earCanalVolumeOrC1Property.Value; set => earCanalVolumeOrC1Property.Value = value; }
 
-        public Pressure CursorXValue { get; set; }
+        public Pressure CursorXValue { get => cursorXValueProperty.Value; set => cursorXValueProperty.Value = value; }
 
-        public IEnumerable<DiagnosticLine> Lines { get; }
+        public IEnumerable<DiagnosticLine> Lines => linesProperty.Value;
 
-        public Unit Unit { get; }
+        public Unit Unit => unitProperty.Value;
 
-        public string EarCanalVolumeOrC1Label { get; }
+        public string EarCanalVolumeOrC1Label => earCanalVolumeOrC1LabelProperty.Value;
 
-        public PressureRate PressureRate { get; }
+        public PressureRate PressureRate => pressureRateProperty.Value;
 
-        public SweepDirection SweepDirection { get; }
+        public SweepDirection SweepDirection => sweepDirectionProperty.Value;
 
-        public PressureRange PressureRange { get; }
+        public PressureRange PressureRange => pressureRangeProperty.Value;
 
-        public AdmittanceStatus AdmittanceStatus { get; set; }
+        public AdmittanceStatus AdmittanceStatus { get => admittanceStatusProperty.Value; set => admittanceStatusProperty.Value = value; }
 
         public string AdmittanceStatusLabel => admittanceStatusLabelProperty.Value;
 
@@ -289,6 +289,8 @@ namespace ValbeLia.DorbeNex.Domain.ModelEntities
                 linesProperty.Value = lines.Clone();
                 admittanceStatusProperty.Value = FindAdmittanceStatus(lines);
                 pressureRangeProperty.Value = FindPressureRange(lines);
+                pressureRateProperty.Value = FindPressureRate(lines);
+                sweepDirectionProperty.Value = FindSweepDirection(lines);
             }
             return flag;
         }

@@ -156,9 +156,9 @@ namespace ValbeLia.DorbeNex.Domain.ModelEntities {
         #endregion
 
         public override void Dispose() {
-            // propertyFactory is set only in CtorHelper, so disposing an instance built with the
-            // default constructor throws NullReferenceException.
-            this.propertyFactory.Dispose();
+            // propertyFactory is set only in CtorHelper, so an instance built with the default
+            // constructor has no factory to dispose.
+            this.propertyFactory?.Dispose();
             // Removing a new delegate to the same method detaches the handler added in CtorHelper,
             // since delegate equality compares target and method.
             MyPropertyChanged -= new Action<string>(OnMyPropertyChanged);
