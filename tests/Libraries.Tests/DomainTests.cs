@@ -45,9 +45,9 @@ namespace Libraries.Tests
         }
 
         [Fact]
-        public void Convert_TurnsUnparsableTextIntoZero_WhichOnlySomeAllow()
+        public void Convert_RejectsUnparsableText()
         {
-            Assert.Equal(0, ScreeningResultTotal.Convert("abc"));
+            Assert.Throws<FrameworkException>(() => ScreeningResultTotal.Convert("abc"));
             Assert.Throws<FrameworkException>(() => ScreeningLevel.Convert("abc"));
         }
 

@@ -84,9 +84,12 @@ namespace ValbeLia.ObdeVo.Domain.Model.AutomatedAudiometry
             }
 
             int uConvValue;
-            // The parse result is not checked. The constructor below validates the resulting
-            // value.
-            ParseUtil.TryParseInt(value, out uConvValue);
+            // Text that is no number is rejected like a value outside the list; the constructor
+            // below validates the resulting value.
+            if (!ParseUtil.TryParseInt(value, out uConvValue))
+            {
+                throw new FrameworkException(value + " is not a number");
+            }
 
             // For example, "3" returns 3 and "5" throws.
             return new ScreeningResultTotal(uConvValue).Value;
