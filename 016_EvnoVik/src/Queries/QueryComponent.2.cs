@@ -185,10 +185,10 @@ namespace EvnoVik.Queries
                         {
                             // Coexist mode appends both masked and unmasked visible AC points to
                             // the single AC curve without any preference.
-                            innerACPoints = innerACPoints.Concat(visiblePoints)?.ToList();
+                            innerACPoints = innerACPoints.Concat(visiblePoints ?? new List<AudTonePointRecord>())?.ToList();
                             nameCurveDic[acCoexistKey] = innerACPoints;
                         }
-                        else
+                        else if (visiblePoints != null)
                         {
                             nameCurveDic[coExistPostfix] = visiblePoints;
                         }
@@ -215,7 +215,7 @@ namespace EvnoVik.Queries
                             curve = GetFavorMaskedCurve(masked, unmasked);
                             nameCurveDic[acCoexistKey] = curve.ToList(); //draw only one curve.
                         }
-                        else
+                        else if (visiblePoints != null)
                         {
                             curve = GetFavorMaskedCurve(maskedPoints, unmaskedPoints);
                             nameCurveDic[favorMaskedKey] = curve.ToList();

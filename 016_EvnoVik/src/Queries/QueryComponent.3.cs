@@ -296,11 +296,12 @@ namespace EvnoVik.Queries
             }
             
             IEnumerable<string> eachKey;
-            // With the Australia symbol set, BC curves get no lines at all. Null or empty keys are
-            // skipped as well.
+            // With the Australia symbol set, BC curves get no lines at all, with or without the ear
+            // prefix of the overlaid chart. Null or empty keys are skipped as well.
             if (SymbolImages.SymbolSet.IsAustraliaSet)
             {
-                eachKey = nameCurveDictionary.Keys.Where(k => !string.IsNullOrEmpty(k) && !k.StartsWith(SymbolConductionTypes.BC.ToString()));
+                eachKey = nameCurveDictionary.Keys.Where(k => !string.IsNullOrEmpty(k) && !k.StartsWith(SymbolConductionTypes.BC.ToString())
+                    && !k.StartsWith(EarSide.Left.ToString() + SymbolConductionTypes.BC.ToString()) && !k.StartsWith(EarSide.Right.ToString() + SymbolConductionTypes.BC.ToString()));
             }
             else
             {

@@ -66,7 +66,7 @@ namespace EvnoVik.Queries
             // Combine duplicated lines of both left and right
             duplicatedLines = Enumerable.Concat(duplicatedLinesLeft, duplicatedLinesRight);
 
-            return linePosList;
+            return from l in linePosList where !duplicatedLinesLeft.Contains(l) && !duplicatedLinesRight.Contains(l) select l;
         }
         #endregion
 

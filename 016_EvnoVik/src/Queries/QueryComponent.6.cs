@@ -189,10 +189,10 @@ namespace EvnoVik.Queries {
                 resultsGrouped[test.TestType.ToString()] = pointsTwoSides;
             } else {
                 allBilaterals = bi_left.Concat(bi_right);
-                // Only conduction types with exactly two bilateral points across both ears are
-                // paired; a group of three, such as two left Phone points and one right, is
-                // skipped and keeps the cleared flags.
-                var groups = allBilaterals.GroupBy(i => i.ConductionType).Where(g => g.Count() == 2);
+                // Only conduction types with exactly two bilateral points, one on each ear, are
+                // paired; a group of three, such as two left Phone points and one right, or of two
+                // on one ear, is skipped and keeps the cleared flags.
+                var groups = allBilaterals.GroupBy(i => i.ConductionType).Where(g => g.Count() == 2 && g.First().Wrapper.Condition.EarSide != g.Last().Wrapper.Condition.EarSide);
                 if (groups.Any()) {
                     var groupedResults = groups.ToDictionary(g => g.Key, g => g.ToList());
                     foreach (SymbolConductionTypes key in groupedResults.Keys) {
@@ -255,12 +255,12 @@ namespace EvnoVik.Queries {
 
         #region Frequency related Utilities/Queries
         /// <summary>
-        /// Returns null when the test has no points for this ear.
+        /// Returns an empty dictionary when the test has no points for this ear.
         /// </summary>
         private static Dictionary<int, List<AudTonePointRecord>> GetFrequencyPointsDictionary(PureToneDataPureToneTest test, EarSide earSide) {
             var points = GetOneSidePointsFromPureToneTest(test, earSide, false);
             var groupByFrequency = points?.GroupBy(i => i.StimulusFrequency).OrderBy(j => j.Key);
-            return groupByFrequency?.ToDictionary(g => g.Key, g=>g.OrderBy(p => p.StimulusFrequency).ToList());
+            return groupByFrequency?.ToDictionary(g => g.Key, g=>g.OrderBy(p => p.StimulusFrequency).ToList()) ?? new Dictionary<int, List<AudTonePointRecord>>();
         }
         #endregion
         #region Obtain AudPoint Viewmodels to chart

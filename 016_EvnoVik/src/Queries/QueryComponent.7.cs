@@ -42,14 +42,14 @@ namespace EvnoVik.Queries
                                                              dataPoint.StimulusFrequency,
                                                              applyMaskedUnmaskedCoexist,
                                                              getBlackAircon)?.Where(i => i != null && !object.ReferenceEquals(i, dataPoint));
-                // Deferred query over points; it throws if points is null, which
-                // GetPointsByCategoryAndFrequency's ?. allows, so the null check below comes too
-                // late to guard this line.
-                var unassignedBCs = points.Where(i => i.IsBCUnassigned);
+                // Deferred query over points; null when points is null, which
+                // GetPointsByCategoryAndFrequency's ?. allows, and then the null check below skips
+                // every use of it.
+                var unassignedBCs = points?.Where(i => i.IsBCUnassigned);
                 // Deferred as well, so it is re-evaluated against the live test.AudTonePoint on
                 // each enumeration; removals made further down change what this sequence yields
                 // later.
-                var preSavedAircons = points.Where(i => !unassignedBCs.Contains(i));
+                var preSavedAircons = points?.Where(i => !unassignedBCs.Contains(i));
 
 
                 // Only when other points exist at this condition and frequency is a same-ear
@@ -419,10 +419,11 @@ namespace EvnoVik.Queries
         {
             // last point
             var lastPoint = GetLastVisiblePureTonePointInPureToneData(toneData);
-            // Neither lastPoint nor the condition lookup is null-checked; with no points, or no
-            // matching condition GUID, this dereference throws.
+            // With no visible points, or no matching condition GUID, the curve is empty.
+            if (lastPoint == null) return new List<AudTonePointRecord>();
             var audMeasCondition = GetAllMeasConditionFromPureToneData(toneData)
                                    .FirstOrDefault(c => c != null && c.GUID == lastPoint.AudMeasConditionGUID);
+            if (audMeasCondition == null) return new List<AudTonePointRecord>();
 
             var test = GetPureToneTest(toneData, audMeasCondition.TestType);
 
@@ -500,9 +501,11 @@ namespace EvnoVik.Queries
         {
             // last point
             var lastPoint = GetLastPureTonePointInPureToneData(toneData);
+            if (lastPoint == null) return new List<AudTonePointRecord>();
 
             var audMeasCondition = GetAllMeasConditionFromPureToneData(toneData)
                                    .Where(c => c != null && c.GUID == lastPoint.AudMeasConditionGUID).FirstOrDefault();
+            if (audMeasCondition == null) return new List<AudTonePointRecord>();
 
             var test = GetPureToneTest(toneData, audMeasCondition.TestType);
 

@@ -42,7 +42,7 @@ namespace EvnoVik.Queries
         /// <param name="visibleOnly">if true, will return visible points, if false, returns visible and invisible points</param>
         public static IEnumerable<AudTonePointRecord> GetAllPointsFromPureToneData(PureToneData toneData, bool visibleOnly = false)
         {
-            IEnumerable<AudTonePointRecord> allPoints = toneData?.PureToneTest?.Where(t => t != null).SelectMany(t => t.AudTonePoint);
+            IEnumerable<AudTonePointRecord> allPoints = toneData?.PureToneTest?.Where(t => t != null && t.AudTonePoint != null).SelectMany(t => t.AudTonePoint).Where(p => p != null);
             // Highest CreationIndex comes first. The result is null when toneData or its
             // PureToneTest is null, so callers must check for null.
             if (visibleOnly) return allPoints?.Where(p => p.Wrapper.IsVisible).OrderByDescending(f => f.CreationIndex);
@@ -254,9 +254,10 @@ namespace EvnoVik.Queries
                 else if (group.Count() > 1)
                 {
                     // With several points at one frequency, only the first AC point in input order
-                    // is taken, and the other AC and FF points there are dropped.
+                    // is taken, and the other AC and FF points there are dropped; with no AC point
+                    // there, the frequency gets no entry.
                     AudTonePointRecord pointForACMasking = group.FirstOrDefault(i => i.IsACConduction);//only AC
-                    results.Add(pointForACMasking);
+                    if (pointForACMasking != null) results.Add(pointForACMasking);
                 }
             }
 

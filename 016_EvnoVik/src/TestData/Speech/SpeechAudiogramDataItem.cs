@@ -74,8 +74,8 @@ namespace EvnoVik.TestData.Speech
         }
 
         /// <summary>
-        /// Descending by stimulus level; at equal levels the higher score comes first. The result
-        /// is never 0, so two equal items each compare as greater than the other.
+        /// Descending by stimulus level; at equal levels the higher score comes first. Items equal
+        /// in both compare as 0.
         /// </summary>
         public static int CompareStimulusLevelDecreasing(SpeechAudiogramDataItem x, SpeechAudiogramDataItem y)
         {
@@ -91,7 +91,11 @@ namespace EvnoVik.TestData.Speech
             {
                 return -1;
             }
-            return 1;
+            if (x.SpeechPointsRecord.ScorePercent < y.SpeechPointsRecord.ScorePercent)
+            {
+                return 1;
+            }
+            return 0;
         }
 
         /// <summary>
