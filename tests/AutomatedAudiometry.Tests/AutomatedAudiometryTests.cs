@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using ValbeLia.Source.ValbeLia.AutomatedAudiometry;
 using ValbeLia.SpiritDeviceConnector.Instruments.DeviceConnection;
 using Xunit;
 using Engine = CylaRo.AutomatedAudiometry.AutomatedAudiometry;
@@ -24,7 +25,7 @@ namespace AutomatedAudiometry.Tests
     void Start(params int[] pluggedProductIds)
     {
       foreach (var productId in pluggedProductIds)
-        Instruments.Plug(productId, "ProductName=AudioStarPro2\nSerialNumber=A123\nCalibrationDate=2026-03-01", "Left 1000=30\nRight 1000=50");
+        Instruments.Plug(productId, "ProductName=AudioStarPro2\nSerialNumber=A123\nFirmwareVersion=2.1.0.5\nCalibrationDate=2026-03-01", "Left 1000=30\nRight 1000=50");
       devices.ForEach(d => d.Start());
       Instruments.WaitUntil(() => devices.Count(d => d.IsEnabled) == pluggedProductIds.Length);
     }
@@ -47,7 +48,8 @@ namespace AutomatedAudiometry.Tests
       Assert.Equal(Engine.NotConnected, engine.RequestDisconnect(clientB));
       var session = engine.GetSessionId();
       Assert.NotEqual(Guid.Empty, session);
-      var version = new AudiometerVersion { Model = "AudioStarPro2", SerialNumber = "A123", CalDate = new DateTime(2026, 3, 1) };
+      IVersion version = new AudiometerVersion { Model = "AudioStarPro2", SerialNumber = "A123", CalDate = new DateTime(2026, 3, 1) };
+      version.Version = "2.1.0.5";
       Assert.Equal(version.ToString(), engine.GetVersionInfo());
 
       var heard = engine.ExecuteCommand("<PresentTone Ear='Left' Frequency='1000' Level='30' />");
@@ -89,7 +91,7 @@ namespace AutomatedAudiometry.Tests
 
       Start(0x4002, 0x4001, 0x4008);
       Assert.Equal(Engine.NoError, engine.RequestConnectEx(clientA, 4));
-      Assert.Equal("AudioStarPro2,A123,1," + new DateTime(2026, 3, 1), engine.GetVersionInfo());
+      Assert.Equal("AudioStarPro2,A123,2.1.0.5," + new DateTime(2026, 3, 1), engine.GetVersionInfo());
 
       // Unplugged, the audiometer ends the session and the engine is free again.
       var session = engine.GetSessionId();

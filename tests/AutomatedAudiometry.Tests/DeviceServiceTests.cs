@@ -16,7 +16,7 @@ namespace AutomatedAudiometry.Tests
 
     public DeviceServiceTests()
     {
-      Instruments.Plug(0x4008, "ProductName=AudioStarPro2\nSerialNumber=A123\nCalibrationDate=2026-03-01", "Left 1000=30");
+      Instruments.Plug(0x4008, "ProductName=AudioStarPro2\nSerialNumber=A123\nFirmwareVersion=2.1.0.5\nCalibrationDate=2026-03-01", "Left 1000=30");
       service.Start();
       Assert.True(service.OpenSucceeded);
     }
@@ -39,7 +39,7 @@ namespace AutomatedAudiometry.Tests
       Instruments.WaitUntil(() => client.RequestConnect(clientA) == 0);
 
       Assert.Equal(4, client.GetAmtasDevice());
-      Assert.StartsWith("AudioStarPro2,A123,1,", client.GetVersionInfo());
+      Assert.StartsWith("AudioStarPro2,A123,2.1.0.5,", client.GetVersionInfo());
       Assert.Contains("name=\"PresentTone\"", client.GetCommandSchema());
       Assert.Contains("name=\"SessionData\"", client.GetDataSchema());
       var session = client.GetSessionId();

@@ -219,12 +219,14 @@ namespace CylaRo.AutomatedAudiometry
 					return string.Empty;
 				}
 
-				return new AudiometerVersion
+				IVersion version = new AudiometerVersion
 				{
 					Model = device.Device.ProductName,
 					SerialNumber = device.SerialNumber,
 					CalDate = _audiometer.CalibrationDate
-				}.ToString();
+				};
+				version.Version = device.FirmwareVersion?.ToString();
+				return version.ToString();
 			}
 		}
 

@@ -26,7 +26,7 @@ namespace ValbeLia.Source.ValbeLia.GalvoTor.AutomatedAudiometry
 			result.Append(",");
 			result.Append(SerialNumber);
 			result.Append(",");
-			result.Append(1);
+			result.Append(((IVersion)this).Version);
 			result.Append(",");
 			// Uses the current culture's date format.
 			result.Append(CalDate);

@@ -32,15 +32,14 @@ namespace ValbeLia.Source.ValbeLia.GalvoTor.AutomatedAudiometry
         /// <returns></returns>
         public override string ToString()
         {
-            // Produces "Model,SerialNumber,1,CalDate"; the third field is always the literal 1,
-            // not the explicit IVersion.Version value, and CalDate is formatted with the current
-            // culture.
+            // Produces "Model,SerialNumber,Version,CalDate" with the explicit IVersion.Version value;
+            // CalDate is formatted with the current culture.
             var sb = new StringBuilder();
             sb.Append(Model);
             sb.Append(",");
             sb.Append(SerialNumber);
             sb.Append(",");
-            sb.Append(1);
+            sb.Append(((IVersion)this).Version);
             sb.Append(",");
             sb.Append(CalDate);
             return sb.ToString();
