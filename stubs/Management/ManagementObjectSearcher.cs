@@ -23,7 +23,7 @@ namespace System.Management
         internal ManagementObject(Dictionary<string, object> properties) : base(properties) { }
     }
 
-    public class ManagementObjectCollection : IEnumerable
+    public class ManagementObjectCollection : IEnumerable, IDisposable
     {
         readonly List<ManagementBaseObject> objects;
 
@@ -32,6 +32,8 @@ namespace System.Management
         public List<ManagementBaseObject>.Enumerator GetEnumerator() => objects.GetEnumerator();
 
         IEnumerator IEnumerable.GetEnumerator() => objects.GetEnumerator();
+
+        public void Dispose() { }
     }
 
     public class ManagementObjectSearcher : IDisposable

@@ -141,9 +141,10 @@ namespace Acuity.Tests
             Assert.Empty(Directory.GetFiles(remote));
             Assert.Equal(new[] { $"response 0 {guid}", $"printed {guid}" }, app.Events);
 
-            // With no PDF from the app the request still ends with a response and its completion.
+            // With no PDF from the app the request still ends with a response, a failed one, and its completion.
             print.DeviceRequestRemotePrint(guid, "Report", 1);
-            Assert.Equal(new[] { $"response 0 {guid}", $"printed {guid}" }, app.Events.Skip(2));
+            Assert.NotEqual($"response 0 {guid}", app.Events.ElementAt(2));
+            Assert.Equal($"printed {guid}", app.Events.Last());
         }
 
         [Theory]
@@ -266,8 +267,8 @@ namespace Acuity.Tests
             string Field(string element) => (string)first.Element(element);
             Assert.Equal(new[] { Id, "c1", "c2", "c3", "c4", "Female", "1950-04-03" },
                 new[] { "EntityId", "Identifier", "FirstName", "LastName", "MiddleName", "Gender", "Birthdate" }.Select(Field));
-            Assert.Equal(new[] { "c7", "c8", "c11", "c14", "c17", "c19", "c22" },
-                new[] { "Address1", "Address2", "ZipCode", "City", "State", "Country", "Email" }.Select(Field));
+            Assert.Equal(new[] { "c7", "c8", "c11", "c14", "c17", "c19", "c20", "c22" },
+                new[] { "Address1", "Address2", "ZipCode", "City", "State", "Country", "PhoneNumber", "Email" }.Select(Field));
             // A short row keeps the fields read before it ended; a bad id becomes the empty guid.
             Assert.Equal(new[] { Guid.Empty.ToString(), "Berg", "Male", "0001-01-01" },
                 new[] { "EntityId", "LastName", "Gender", "Birthdate" }.Select(e => (string)patients[1].Element(e)));
@@ -276,17 +277,24 @@ namespace Acuity.Tests
         }
 
         [Fact]
-        public void No_file_an_invalid_list_and_an_unknown_id_send_an_empty_list()
+        public void No_folder_no_file_an_unreadable_or_invalid_list_and_an_unknown_id_send_an_empty_list()
         {
+            Directory.Delete(PatientFolder);
+            operations.GetPatientList(1);
+            Directory.CreateDirectory(PatientFolder);
             operations.GetPatientList(2);
+            var unreadable = Path.Combine(PatientFolder, "AudioStarPatientList.xml");
+            File.WriteAllText(unreadable, "<PatientList>");
+            operations.GetPatientList(4);
             var file = Path.Combine(PatientFolder, "PelloPatientList.xml");
             File.WriteAllText(file, "<PatientList><Patient><FirstName>Ann</FirstName></Patient></PatientList>");
             operations.GetPatientList(6);
             operations.GetPatientList(7);
 
-            Assert.Equal(new[] { "patients ", "patients ", "patients " }, app.Events);
+            Assert.Equal(Enumerable.Repeat("patients ", 5), app.Events);
             Assert.True(File.Exists(file));   // kept for a later request
             File.Delete(file);
+            File.Delete(unreadable);
         }
     }
 }

@@ -122,13 +122,15 @@ namespace CylaRo.Tests
         public void Disconnect_closes_the_link_until_its_reconnect_or_Connect()
         {
             AddInstrument("4008", "AS2-17", Session("5"));
+            AddInstrument("4009", "TS2-5", Session("6"));
             Start();
             var client = Client(new Callbacks());
-            WaitFor(() => client.IsInstrumentConnected(4));
+            WaitFor(() => client.IsInstrumentConnected(4) && client.IsInstrumentConnected(5));
 
             client.Disconnect(1, 4);
+            client.Disconnect(1, 5);
             Assert.Equal(string.Empty, client.GetData(4));
-            WaitFor(() => client.GetData(4) == Session("5"));   // reconnected after 1 s
+            WaitFor(() => client.GetData(4) == Session("5") && client.GetData(5) == Session("6"));   // both reconnected after 1 s
 
             client.Disconnect(60, 4);
             Assert.Equal(string.Empty, client.GetData(4));

@@ -24,11 +24,6 @@ namespace CylaRo
         private static readonly Logger Log = LogManager.GetCurrentClassLogger();
 
         /// <summary>
-        /// Rebuilt by each GetSession and ClearSession call; because the service allows concurrent
-        /// calls, two overlapping calls share this field and one may close the other's factory.
-        /// </summary>
-        private ServiceModel.DuplexChannelFactory<IAcuityAudInterface> factory;
-        /// <summary>
         /// Reads the binding named "BindingSettings" from the application configuration;
         /// construction throws if that entry is missing.
         /// </summary>
@@ -167,6 +162,8 @@ namespace CylaRo
             Log.Info("AcuityAud: GetSession entry.");
 
             var sessionGuid = string.Empty;
+            // Each call builds its own factory, since the service allows concurrent calls.
+            ServiceModel.DuplexChannelFactory<IAcuityAudInterface> factory = null;
             try
             {
                 // Passes this object as the callback instance, so the remote side can call back
@@ -197,9 +194,8 @@ namespace CylaRo
             }
             catch (Exception ex)
             {
-                // Clearing the field here makes the finally skip Close, leaving the factory for
-                // unexpected errors unclosed.
-                factory = null;
+                // Aborted rather than closed, because a faulted factory can throw from Close.
+                factory?.Abort();
                 Console.WriteLine(ex);
             }
             finally
@@ -218,6 +214,7 @@ namespace CylaRo
         {
             Log.Info("AcuityAud: ClearSession entry.");
 
+            ServiceModel.DuplexChannelFactory<IAcuityAudInterface> factory = null;
             try
             {
                 factory = new ServiceModel.DuplexChannelFactory<IAcuityAudInterface>(new ServiceModel.InstanceContext(this), binding, endpointAddress);

@@ -159,12 +159,12 @@ namespace CylaRo
 			{
 			Log.Info("AcuityImp: GetSession entry.");
 			var result = string.Empty;
+			// A new factory is built on each call, so overlapping calls to GetSession and
+			// ClearSession each close their own.
+			DuplexChannelFactory<IAcuityImpInterface> factory = null;
 
 			try
 				{
-				// A new factory is built on each call and stored in the shared field, so
-				// overlapping calls to GetSession and ClearSession would overwrite each other's
-				// factory.
 				factory = new DuplexChannelFactory<IAcuityImpInterface>(new InstanceContext(this), binding, endpointAddress);
 
 				factory.Open();
@@ -199,8 +199,7 @@ namespace CylaRo
 				}
 			finally
 				{
-				// Runs even when Open or the call failed; the factory field then still refers to
-				// this call's factory.
+				// Runs even when Open or the call failed.
 				factory?.Close();
 				}
 			return result;
@@ -220,6 +219,7 @@ namespace CylaRo
 			{
 			Log.Info("AcuityImp: ClearSession entry.");
 
+			DuplexChannelFactory<IAcuityImpInterface> factory = null;
 			try
 				{
 				factory = new DuplexChannelFactory<IAcuityImpInterface>(new InstanceContext(this), binding, endpointAddress);
@@ -260,7 +260,6 @@ namespace CylaRo
 			Console.WriteLine("AcuityImp ClearSession invoked.");
 			}
 
-		DuplexChannelFactory<IAcuityImpInterface> factory;
 		readonly NetNamedPipeBinding binding = new NetNamedPipeBinding();
 		/// <summary>
 		/// Outbound endpoint used by GetSession and ClearSession; it uses a default binding, not

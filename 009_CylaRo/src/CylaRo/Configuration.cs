@@ -9,11 +9,7 @@ namespace CylaRo
 	[Serializable]
 	public class Configuration
 		{
-		/// <summary>
-		/// Static backing field, so assigning Version on any instance, including during
-		/// deserialisation, changes it for every instance.
-		/// </summary>
-		private static string _version = "1.1";
+		private string _version = "1.1";
 
 		public string DevicePdfSettingsFolder { get; set; } = string.Empty;
 
@@ -40,19 +36,18 @@ namespace CylaRo
 		static string _xmlPath;
 		public static Configuration Load(string path)
 			{
-			// A missing or unreadable file yields defaults; errors are swallowed, and a parse
-			// failure leaves the reader unclosed.
+			// A missing or unreadable file yields defaults; errors are swallowed.
 			try
 				{
 				_xmlPath = path;
 				if (!File.Exists(path))
 					return new Configuration();
 
-				var reader = new StreamReader(path);
-				var serializer = new XmlSerializer(typeof(Configuration));
-				var cfg = (Configuration)serializer.Deserialize(reader);
-				reader.Close();
-				return cfg;
+				using (var reader = new StreamReader(path))
+					{
+					var serializer = new XmlSerializer(typeof(Configuration));
+					return (Configuration)serializer.Deserialize(reader);
+					}
 				}
 			catch (Exception)
 				{

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics;
@@ -49,7 +50,7 @@ namespace CylaRo
 		private static IRemoteAutomatedAudiometryCallbacks _remoteAaCallbacks;
 		private static List<int> _deviceIds;
 		private static List<SpiritDeviceSource> _spiritDevices;
-		private static Dictionary<string, ClientInformation> _clientDictionary; // key is guid string
+		private static ConcurrentDictionary<string, ClientInformation> _clientDictionary; // key is guid string
 		private static readonly object Locker = new object();
 		private static readonly Dictionary<int, AesCryptoServiceProvider> DeviceAes = new Dictionary<int, AesCryptoServiceProvider>();
 
@@ -376,14 +377,14 @@ namespace CylaRo
 
 			Task.Run(() =>
 			{
-				_asp2PackageTransferInterface.PcPackageDownloadResponse(guid);
+				_asp2PackageTransferInterface?.PcPackageDownloadResponse(guid);
 
 				if (_asp2PackageTransferInterface == null)
 				{
 					return;
 				}
 
-				if (!Asp2PkgSettings.IxtadorUpdates.Any())
+				if (Asp2PkgSettings == null || !Asp2PkgSettings.IxtadorUpdates.Any())
 				{
 					return;
 				}
@@ -426,14 +427,14 @@ namespace CylaRo
 			Log.Debug($"OnTsp2DevicePackageDownloadRequest {guid} {fileName}");
 			Task.Run(() =>
 			{
-				_tsp2PackageTransferInterface.PcPackageDownloadResponse(guid);
+				_tsp2PackageTransferInterface?.PcPackageDownloadResponse(guid);
 
 				if (_tsp2PackageTransferInterface == null)
 				{
 					return;
 				}
 
-				if (!Tsp2PkgSettings.IxtadorUpdates.Any())
+				if (Tsp2PkgSettings == null || !Tsp2PkgSettings.IxtadorUpdates.Any())
 				{
 					return;
 				}
@@ -476,14 +477,14 @@ namespace CylaRo
 			Log.Debug($"OnPello2DevicePackageDownloadRequest {guid} {fileName}");
 			Task.Run(() =>
 			{
-				_pello2PackageTransferInterface.PcPackageDownloadResponse(guid);
+				_pello2PackageTransferInterface?.PcPackageDownloadResponse(guid);
 
 				if (_pello2PackageTransferInterface == null)
 				{
 					return;
 				}
 
-				if (!Pello2PkgSettings.IxtadorUpdates.Any())
+				if (Pello2PkgSettings == null || !Pello2PkgSettings.IxtadorUpdates.Any())
 				{
 					return;
 				}
@@ -727,11 +728,14 @@ namespace CylaRo
                 var encryptedMessageIv = _ixtadorSecureCommunication.EncryptedMessageIV;
                 var decryptedMessageKey = _rsa.Decrypt(encryptedMessageKey, false);
                 var decryptedMessageIv = _rsa.Decrypt(encryptedMessageIv, false);
-                DeviceAes[deviceId] = new AesCryptoServiceProvider
+                lock (LockObj)
                 {
-                    Key = decryptedMessageKey,
-                    IV = decryptedMessageIv
-                };
+                    DeviceAes[deviceId] = new AesCryptoServiceProvider
+                    {
+                        Key = decryptedMessageKey,
+                        IV = decryptedMessageIv
+                    };
+                }
 
                 // Test the AES Encryption
                 Log.Debug("Test the AES encryption");
@@ -773,7 +777,7 @@ namespace CylaRo
 
         private void PackageTimerElapsed(object state)
         {
-            var method = state == null ? nameof(PackageTimerElapsed) : "CheckForInstallPackages";
+            var method = state as string ?? nameof(PackageTimerElapsed);
             try
             {
                 Task.Run(() =>
@@ -849,8 +853,10 @@ namespace CylaRo
                         _reconnectTimer.Stop();
                         _reconnectTimer.Dispose();
                         _reconnectTimer = null;
+                        // Every pending reconnect runs, not only the first one's.
+                        var actions = _reconnectActions.Values.ToList();
                         _reconnectActions.Clear();
-                        action.Value();
+                        actions.ForEach(reconnect => reconnect());
                     }
                     else
                     {
@@ -1441,7 +1447,7 @@ namespace CylaRo
                         ClientCallback = callback
                     };
                     client.Instruments.Add(deviceId);
-					_clientDictionary.Add(clientId.ToString(), client);
+					_clientDictionary.TryAdd(clientId.ToString(), client);
 				}
 				else if (!client.Instruments.Contains(deviceId))
 				{
@@ -1494,7 +1500,7 @@ namespace CylaRo
 
 				client.ClientCallback = null;
 				client.Instruments.Clear();
-				_clientDictionary.Remove(guid);
+				_clientDictionary.TryRemove(guid, out _);
 			}
 			catch (Exception ex)
 			{
@@ -2257,6 +2263,7 @@ namespace CylaRo
 			foreach (var device in deviceIds)
 			{
 				var exportFiles = new List<string>();
+				IPcControlMode pc = null;
 				try
 				{
 					var spiritDeviceSource = _spiritDevices.Find(x => x.Instrument == device);
@@ -2268,7 +2275,7 @@ namespace CylaRo
 					var de = spiritDeviceSource.DeviceDiagnosticExports;
 					var fh = spiritDeviceSource.DeviceFileHandler;
 
-					var pc = spiritDeviceSource.Device.GetInterface<IPcControlMode>();
+					pc = spiritDeviceSource.Device.GetInterface<IPcControlMode>();
 					pc.PcControlMode = PcControlMode.Attached;
 
 					exportFiles.AddRange(IsSpirit1Device(device)
@@ -2277,12 +2284,18 @@ namespace CylaRo
 
 					var deviceFiles = GetDeviceFiles(fh, exportFiles);
 					AddToZipFile(deviceFiles, spiritDeviceSource, zipFileName);
-
-					pc.PcControlMode = PcControlMode.Detached;
 				}
 				catch (Exception ex)
 				{
 					Log.Debug($"{GetType().Name}: {System.Reflection.MethodBase.GetCurrentMethod()?.Name}", ex);
+				}
+				finally
+				{
+					// Detached again even when reading the device's files failed.
+					if (pc != null)
+					{
+						pc.PcControlMode = PcControlMode.Detached;
+					}
 				}
 			}
 		}
@@ -2499,7 +2512,7 @@ namespace CylaRo
 					}
 				};
 
-				_clientDictionary.Add(clientId.ToString(), info);
+				_clientDictionary.TryAdd(clientId.ToString(), info);
 				Register(clientId, deviceId);
 				InstrumentServiceCallback?.OnDeviceConnectedEx(serialNumber, deviceId);
 			}

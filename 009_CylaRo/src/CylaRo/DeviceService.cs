@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using NLog;
 
@@ -15,7 +16,7 @@ namespace CylaRo
         public DeviceService()
             {
             ServiceUri = "net.pipe://localhost/CylaRo/Service";
-            _clientDictionary = new Dictionary<string, ClientInformation>();
+            _clientDictionary = new ConcurrentDictionary<string, ClientInformation>();
 
             // Type name comes from settings; it must be assembly-qualified if the type is outside
             // this assembly, or GetType returns null.

@@ -182,7 +182,7 @@ namespace CylaRo
                 var folder = Path.Combine(DeviceService.Configuration.DevicePdfSettingsFolder, AcuityFolder);
                 var dirInfo = new DirectoryInfo(callback.GetRemotePrintDirectory());
                 // Takes the first PDF in the callback's directory; an empty directory throws here,
-                // which is logged and still reported with result 0.
+                // which is logged and reported with the exception's HResult.
                 var remotePath = dirInfo.GetFiles("*.pdf").ToArray()[0].FullName;
                 // Colons are not allowed in Windows file names, so a time such as "10:30" becomes
                 // "10-30".
@@ -267,6 +267,7 @@ namespace CylaRo
             catch (Exception ex)
             {
                 Log.Error(ex);
+                result = ex.HResult;
             }
 
             // The callback's return value replaces the local result and is only logged.
@@ -397,8 +398,7 @@ namespace CylaRo
 
         /// <summary>
         /// Sends the device's patient list, preferring XML over CSV, and deletes the source file
-        /// only after a successful send. Every failure before that sends an empty string, except
-        /// exceptions, which send nothing.
+        /// only after a successful send. Every failure before that sends an empty string.
         /// </summary>
         public virtual void GetPatientList(int deviceId)
         {
@@ -406,6 +406,7 @@ namespace CylaRo
             Log.Info($"{nameof(GetPatientList)} called for device {deviceId}");
 
             var callback = GetCallbackChannel<IIxtadorRemoteOperationCallbacks>();
+            var listSent = false;
 
             try
             {
@@ -470,6 +471,7 @@ namespace CylaRo
                 }
 
                 callback.SavePatientList(xml.InnerXml);
+                listSent = true;
 
                 // Removes the file only after the list has been handed over, so a failed send
                 // leaves it for the next request.
@@ -480,6 +482,10 @@ namespace CylaRo
                 Log.Error("Patient List Failed");
                 Log.Error(ex);
                 Log.Info($"Method Exit: GetPatientListFile(...)");
+                if (!listSent)
+                {
+                    callback?.SavePatientList(string.Empty);
+                }
             }
         }
 
@@ -551,8 +557,7 @@ namespace CylaRo
                 e.City = fields[14];
                 e.State = fields[17];
                 e.Country = fields[19];
-                // Country and PhoneNumber both read column 19.
-                e.PhoneNumber = fields[19];
+                e.PhoneNumber = fields[20];
                 e.Email = fields[22];
             }
             catch (Exception ex)

@@ -140,8 +140,11 @@ namespace CylaRo
                 Log.Debug("LogOsNameAndVersion: " + MethodBase.GetCurrentMethod()?.Name, ex);
                 return;
             }
+            finally
+            {
+                searcher.Dispose();
+            }
 
-            searcher.Dispose();
             Log.Info($@"OS: {sb}");
 
             var fileInfo = FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location);
@@ -193,11 +196,14 @@ namespace CylaRo
         /// <returns></returns>
         static string GetWindowsIdentity()
         {
-            var searcher = new ManagementObjectSearcher("SELECT UserName FROM Win32_ComputerSystem");
-            // Throws when the query returns no rows; UserName may be null when no one is logged on
-            // interactively.
-            var user = (string)searcher.Get().Cast<ManagementBaseObject>().First()["UserName"];
-            return user;
+            using (var searcher = new ManagementObjectSearcher("SELECT UserName FROM Win32_ComputerSystem"))
+            using (var results = searcher.Get())
+            {
+                // Throws when the query returns no rows; UserName may be null when no one is logged on
+                // interactively.
+                var user = (string)results.Cast<ManagementBaseObject>().First()["UserName"];
+                return user;
+            }
         }
 
         /// <summary>
