@@ -110,10 +110,12 @@ namespace ValbeLia.GalvoTor.Settings
                     return new Configuration();
                 }
 
-                StreamReader reader = new StreamReader(path);
-                XmlSerializer serializer = new XmlSerializer(typeof(Configuration));
-                Configuration cfg = (Configuration)serializer.Deserialize(reader);
-                reader.Close();
+                Configuration cfg;
+                using (StreamReader reader = new StreamReader(path))
+                {
+                    XmlSerializer serializer = new XmlSerializer(typeof(Configuration));
+                    cfg = (Configuration)serializer.Deserialize(reader);
+                }
                 // A 1.0 file gets its serial port settings from the older registry values and is
                 // saved again straight away, which marks it 1.1 so the registry is not read on the
                 // next load.

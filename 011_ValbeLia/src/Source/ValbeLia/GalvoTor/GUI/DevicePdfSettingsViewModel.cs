@@ -83,12 +83,6 @@ namespace ValbeLia.Source.ValbeLia.GalvoTor.GUI
             // turn refreshes IsPathValid.
             RaisePropertyChangedEvent(nameof(DevicePdfSettingsFolder));
          }
-         else
-         {
-            // A cancelled dialog clears the folder but raises no change notification, so a bound
-            // view keeps showing the previous path.
-            DevicePdfSettingsFolder = string.Empty;
-         }
       }
       #endregion
 
