@@ -1,5 +1,5 @@
 // Stand-in for Prism's event aggregator (Prism.Core, namespace Prism.Events), which the package
-// registry does not serve. It holds only the members that 006's CommandQueue and CylaRo's
+// registry does not serve. It holds only the members that IXTADOR's CommandQueue and CylaRo's
 // automated audiometry use: GetEvent<T>() and PubSubEvent<T>.Subscribe/Publish.
 using System;
 using System.Collections.Generic;

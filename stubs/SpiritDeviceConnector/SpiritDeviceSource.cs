@@ -1,5 +1,5 @@
 // Stand-in for the Spirit USB instruments' connector (ValbeLia.SpiritDeviceConnector): SpiritDeviceSource and the
-// CommonInterfaceDefs.SpiritII interfaces, with the members the device service (009 DeviceService.2.cs) uses.
+// CommonInterfaceDefs.SpiritII interfaces, with the members the device service (CylaRo's DeviceService) uses.
 // There is no USB here: each instrument is simulated from a folder that a user or a test fills, one folder per
 // product id (hex, e.g. 4008) under the root named by the environment variable SPIRIT_INSTRUMENTS_ROOT or the
 // appSetting SpiritInstrumentsRoot. See README.md for the folder's layout.

@@ -1,5 +1,5 @@
 // Stand-in for Topshelf and Topshelf.NLog, the Windows service host, which the package registry
-// does not serve. It is a console host with only the members 009_CylaRo and 010_DalmeTec call.
+// does not serve. It is a console host with only the members CylaRo and DalmeTec call.
 // Host.Run() acts on the program's command line:
 //   (none)     runs the service in the console until SIGINT (Control-C), see Hosts.ConsoleRunHost;
 //              started by the System.ServiceProcess stand-in, it reports when the service runs.

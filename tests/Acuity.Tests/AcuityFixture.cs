@@ -51,7 +51,7 @@ namespace Acuity.Tests
         public void SavePatientList(string patientXml) => Add($"patients {patientXml}");
     }
 
-    /// <summary>An Acuity app's own service, hosted at its 004 SharedStrings address.</summary>
+    /// <summary>An Acuity app's own service, hosted at its SyveVan SharedStrings address.</summary>
     [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, ConcurrencyMode = ConcurrencyMode.Multiple)]
     public class AppPeer : Recorder, IAcuityAudInterface, IAcuityImpInterface
     {
