@@ -352,16 +352,16 @@ namespace ZALNERO.Common.XmlTools
         /// <returns>The HEX binary encoded as a byte array.</returns>
         public static byte[] ToHexBinary(string innerText)
         {
-            var inBytes = innerText.ToCharArray();
+            var inChars = innerText.ToCharArray();
             // An odd trailing character is ignored. "ABC" gives one byte, 0xAB.
-            var outBytes = new byte[inBytes.Length / 2];
+            var outBytes = new byte[inChars.Length / 2];
             var k = 0;
             for (var i = 0; i < outBytes.Length; i++)
             {
                 // Characters below '0' or above 'F' index outside the table and throw
                 // IndexOutOfRangeException.
-                var b = (byte)(CharToHex[inBytes[k++] - 0x30] << 4);
-                b |= CharToHex[inBytes[k++] - 0x30];
+                var b = (byte)(CharToHex[inChars[k++] - 0x30] << 4);
+                b |= CharToHex[inChars[k++] - 0x30];
                 outBytes[i] = b;
             }
 
@@ -376,16 +376,16 @@ namespace ZALNERO.Common.XmlTools
         public static string ToStringFromHexBinary(byte[] data)
         {
             // Two uppercase hex digits per byte. For example, { 0x0A, 0xFF } gives "0AFF".
-            var outBytes = new char[data.Length * 2];
+            var outChars = new char[data.Length * 2];
 
             var k = 0;
             foreach (var b in data)
             {
-                outBytes[k++] = HexToChar[b >> 4];
-                outBytes[k++] = HexToChar[b & 0x0f];
+                outChars[k++] = HexToChar[b >> 4];
+                outChars[k++] = HexToChar[b & 0x0f];
             }
 
-            return new string(outBytes);
+            return new string(outChars);
         }
 
         /// <summary>
@@ -396,18 +396,18 @@ namespace ZALNERO.Common.XmlTools
         /// <returns>The string in hex form.</returns>
         public static string ToStringFromHexBinary(byte[] data, int length)
         {
-            var outBytes = new char[length * 2];
+            var outChars = new char[length * 2];
 
             var k = 0;
             // length must not be greater than data.Length.
             for (var i = 0; i < length; i++)
             {
                 var b = data[i];
-                outBytes[k++] = HexToChar[b >> 4];
-                outBytes[k++] = HexToChar[b & 0x0f];
+                outChars[k++] = HexToChar[b >> 4];
+                outChars[k++] = HexToChar[b & 0x0f];
             }
 
-            return new string(outBytes);
+            return new string(outChars);
         }
 
         /// <summary>
