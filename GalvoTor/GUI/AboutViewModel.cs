@@ -45,7 +45,7 @@ namespace ValbeLia.GalvoTor.GUI
         public AboutViewModel()
         {
             // OK only raises Close; the owner of the window closes it.
-            this.RegisterClassCommandBinding(typeof(GalvoTor.GUI.AboutViewModel), OkCommand, this.OkExecuted);
+            this.RegisterClassCommandBinding(typeof(AboutViewModel), OkCommand, this.OkExecuted);
         }
 
         #endregion Constructors
