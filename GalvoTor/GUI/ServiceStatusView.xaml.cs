@@ -63,7 +63,7 @@ namespace ValbeLia.GalvoTor.GUI
                         }
                         else
                         {
-                                sc.Dispose();
+                            sc.Dispose();
 
                             this.StatusText.Text = $"{msg}{status} {dots}";
                         }

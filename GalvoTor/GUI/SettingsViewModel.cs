@@ -94,7 +94,7 @@ namespace ValbeLia.GalvoTor.GUI
                     {
                         this.ConnectedDevices.Add(connectedDevice.Item3 + "  Version " + connectedDevice.Item2);
                     }
-            }
+                }
 
             // Create message list
             this.Messages = new List<string>();
