@@ -9,9 +9,9 @@ namespace IXTADOR.RemoteAudFramework
   {
     private CommandQueue commandQueue;
 
-    public RemoteAudiometryFacade(string xsd, IEventAggregator aeventAggregator, IDeviceManager deviceMgr, bool isStringData = false)
+    public RemoteAudiometryFacade(string xsd, IEventAggregator eventAggregator, IDeviceManager deviceMgr, bool isStringData = false)
     {
-      commandQueue = new CommandQueue(xsd, aeventAggregator, isStringData, deviceMgr);
+      commandQueue = new CommandQueue(xsd, eventAggregator, isStringData, deviceMgr);
     }
 
     /// <summary>
