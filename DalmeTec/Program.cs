@@ -99,7 +99,7 @@ namespace DalmeTec
                 Log.Error("The IXTADOR Device Service Manager terminated abnormally", ex);
                 // Marks the exit as abnormal for whatever started the process; any nonzero value
                 // would do.
-                rc = 0x42B;         // Abnormal exit
+                rc = (int) TopshelfExitCode.AbnormalExit;
             }
 
             Environment.ExitCode = rc;
