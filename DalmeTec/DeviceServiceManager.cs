@@ -39,7 +39,7 @@ namespace DalmeTec
 
             Console.WriteLine("DeviceServiceManager starting...");
 
-            bool captured = false;
+            bool succeeded = false;
             try
             {
                 // Closes a host left over from an earlier Start before replacing it, so the pipe
@@ -65,7 +65,7 @@ namespace DalmeTec
 
                 // Set only after Open succeeds, so the finally block aborts the host on any
                 // failure in endpoint setup or opening.
-                captured = true;
+                succeeded = true;
             }
             catch (Exception ex)
             {
@@ -74,7 +74,7 @@ namespace DalmeTec
             }
             finally
             {
-                if (!captured)
+                if (!succeeded)
                 {
                     // Abort rather than Close, because a host that failed to open can throw from
                     // Close.
@@ -91,11 +91,11 @@ namespace DalmeTec
                 Console.WriteLine("DeviceServiceManager failed to open");
 
                 // Reuses the flag so that a Close which throws falls back to Abort.
-                captured = false;
+                succeeded = false;
                 try
                 {
                     _serviceHost.Close();
-                    captured = true;
+                    succeeded = true;
                 }
                 catch (Exception ex)
                 {
@@ -103,7 +103,7 @@ namespace DalmeTec
                 }
                 finally
                 {
-                    if (!captured)
+                    if (!succeeded)
                     {
                         _serviceHost.Abort();
                     }
