@@ -16,12 +16,12 @@ namespace ValbeLia.ObdeVo.Domain.Model.AutomatedAudiometry
         /// <summary>
         ///     <para>The minimum valid <see cref="Value"/> of a screening data frequency (500 Hz).</para>
         /// </summary>
-        public static readonly ScreeningDataFrequency MinimumValue = new ScreeningDataFrequency(500);
+        public static readonly ScreeningDataFrequency MinimumValue = new ScreeningDataFrequency(MinValue);
 
         /// <summary>
         ///     <para>The maximum valid <see cref="Value"/> of a screening data frequency (4000 Hz).</para>
         /// </summary>
-        public static readonly ScreeningDataFrequency MaximumValue = new ScreeningDataFrequency(4000);
+        public static readonly ScreeningDataFrequency MaximumValue = new ScreeningDataFrequency(MaxValue);
 
         /// <summary>
         ///     <para>The default <see cref="Value"/> of a screening data frequency (500 Hz).</para>

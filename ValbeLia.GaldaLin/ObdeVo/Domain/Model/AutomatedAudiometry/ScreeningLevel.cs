@@ -17,12 +17,12 @@ namespace ValbeLia.ObdeVo.Domain.Model.AutomatedAudiometry
         /// <summary>
         ///     <para>The minimum valid <see cref="Value"/> of a screening level (20 dB).</para>
         /// </summary>
-        public static readonly ScreeningLevel MinimumValue = new ScreeningLevel(20);
+        public static readonly ScreeningLevel MinimumValue = new ScreeningLevel(MinValue);
 
         /// <summary>
         ///     <para>The maximum valid <see cref="Value"/> of a screening level (25 dB).</para>
         /// </summary>
-        public static readonly ScreeningLevel MaximumValue = new ScreeningLevel(25);
+        public static readonly ScreeningLevel MaximumValue = new ScreeningLevel(MaxValue);
 
         /// <summary>
         ///     <para>The default <see cref="Value"/> of a screening level (25 dB).</para>

@@ -15,12 +15,12 @@ namespace ValbeLia.ObdeVo.Domain.Model.AutomatedAudiometry
         /// <summary>
         ///     <para>The minimum valid <see cref="Value"/> of a screening pass criteria (2).</para>
         /// </summary>
-        public static readonly ScreeningPassCriteria MinimumValue = new ScreeningPassCriteria(2);
+        public static readonly ScreeningPassCriteria MinimumValue = new ScreeningPassCriteria(MinValue);
 
         /// <summary>
         ///     <para>The maximum valid <see cref="Value"/> of a screening pass criteria (4).</para>
         /// </summary>
-        public static readonly ScreeningPassCriteria MaximumValue = new ScreeningPassCriteria(4);
+        public static readonly ScreeningPassCriteria MaximumValue = new ScreeningPassCriteria(MaxValue);
 
         /// <summary>
         ///     <para>The default <see cref="Value"/> of a screening pass criteria (2).</para>

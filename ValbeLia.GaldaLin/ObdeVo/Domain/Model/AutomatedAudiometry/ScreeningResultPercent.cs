@@ -15,12 +15,12 @@ namespace ValbeLia.ObdeVo.Domain.Model.AutomatedAudiometry
         /// <summary>
         ///     <para>The minimum valid <see cref="Value"/> of a screening result percent (0 %).</para>
         /// </summary>
-        public static readonly ScreeningResultPercent MinimumValue = new ScreeningResultPercent(0);
+        public static readonly ScreeningResultPercent MinimumValue = new ScreeningResultPercent(MinValue);
 
         /// <summary>
         ///     <para>The maximum valid <see cref="Value"/> of a screening result percent (100 %).</para>
         /// </summary>
-        public static readonly ScreeningResultPercent MaximumValue = new ScreeningResultPercent(100);
+        public static readonly ScreeningResultPercent MaximumValue = new ScreeningResultPercent(MaxValue);
 
         /// <summary>
         ///     <para>The default <see cref="Value"/> of a screening result percent (0 %).</para>

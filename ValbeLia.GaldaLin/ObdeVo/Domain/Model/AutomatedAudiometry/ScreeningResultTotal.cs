@@ -15,12 +15,12 @@ namespace ValbeLia.ObdeVo.Domain.Model.AutomatedAudiometry
         /// <summary>
         ///     <para>The minimum valid <see cref="Value"/> of a screening result total score (0).</para>
         /// </summary>
-        public static readonly ScreeningResultTotal MinimumValue = new ScreeningResultTotal(0);
+        public static readonly ScreeningResultTotal MinimumValue = new ScreeningResultTotal(MinValue);
 
         /// <summary>
         ///     <para>The maximum valid <see cref="Value"/> of a screening result total score (4).</para>
         /// </summary>
-        public static readonly ScreeningResultTotal MaximumValue = new ScreeningResultTotal(4);
+        public static readonly ScreeningResultTotal MaximumValue = new ScreeningResultTotal(MaxValue);
 
         /// <summary>
         ///     <para>The default <see cref="Value"/> of a screening result total score (0).</para>
