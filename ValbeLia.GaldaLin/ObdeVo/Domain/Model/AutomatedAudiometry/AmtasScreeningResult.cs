@@ -89,7 +89,7 @@ namespace ValbeLia.ObdeVo.Domain.Model.AutomatedAudiometry
             // A null source object is passed to the value chooser here. That hands the
             // default-ctor case to DelegateValueChooser, so every property starts from the value
             // it picks.
-            CtorHelper(new DelegateValueChooser<AmtasScreeningResult>((AmtasScreeningResult)null));
+            CtorHelper(new DelegateValueChooser<AmtasScreeningResult>(null));
         }
 
         /// <summary>
