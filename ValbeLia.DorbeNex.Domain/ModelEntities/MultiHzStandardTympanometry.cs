@@ -324,10 +324,7 @@ namespace ValbeLia.DorbeNex.Domain.ModelEntities
             {
                 return new DeserializerValueChooser<MultiHzStandardTympanometry>(objectSource);
             }
-            throw new FrameworkException(SerializableUtil.NewerDataPhrase, new object[1]
-            {
-                Moniker
-            });
+            throw new FrameworkException(SerializableUtil.NewerDataPhrase, Moniker);
         }
 
         /// <summary>
