@@ -92,44 +92,44 @@ namespace ValbeLia.DorbeNex.Domain.Model
         /// saved source. Every backing property is made here, before any property accessor can be
         /// used.
         /// </summary>
-        void CtorHelper(IValueChooser<ScreenerReflexData> initialTympanometryValueChooser)
+        void CtorHelper(IValueChooser<ScreenerReflexData> initialValueChooser)
         {
             propertyFactory = new PropertyFactory<ScreenerReflexData>();
             propertyFactory.CreateProperty(
                 StimulusEarStatusPropertyName,
                 out stimulusEarStatusProperty,
-                initialTympanometryValueChooser.Choose(
+                initialValueChooser.Choose(
                     x => x.StimulusEarStatus));
 
             propertyFactory.CreateProperty(
                 ReflexFrequencyPropertyName,
                 out reflexFrequencyProperty,
-                initialTympanometryValueChooser.Choose(
+                initialValueChooser.Choose(
                     x => x.ReflexFrequency));
 
             propertyFactory.CreateProperty(
                  ReflexResultPropertyName,
                  out reflexResultProperty,
-                 initialTympanometryValueChooser.Choose(
+                 initialValueChooser.Choose(
                      x => x.ReflexResult));
 
             propertyFactory.CreateProperty(
                 IntensityPropertyName,
                 out intensityProperty,
-                initialTympanometryValueChooser.Choose(
+                initialValueChooser.Choose(
                     x => x.Intensity));
 
             propertyFactory.CreateProperty(
                 EarPropertyName,
                 out earProperty,
-                initialTympanometryValueChooser.Choose(
+                initialValueChooser.Choose(
                     x => x.Ear));
 
 
             propertyFactory.CreateProperty(
                ContralateralEarSidePropertyName,
                out contralateralEarSideProperty,
-               initialTympanometryValueChooser.Choose(
+               initialValueChooser.Choose(
                    x => x.ContralateralEarSide));
 
             // The side is filled in before the brush is worked out, because GetForegroundBrush

@@ -172,25 +172,25 @@ namespace ValbeLia.DorbeNex.Domain.ModelEntities
             propertyFactory.CreateProperty(CursorXValuePropertyName, out cursorXValueProperty, initialValueChooser.Choose(x => x.CursorXValue));
 
             propertyFactory.CreateProperty(LinesPropertyName, out linesProperty, initialValueChooser.Choose(x => x.Lines));
-            var list = linesProperty.Value;
+            var initialLines = linesProperty.Value;
             // The working list is kept apart from the property value: a null source gives an empty
             // list, otherwise a copy, so edits to it never reach the caller's list.
-            lines = list == null ? new List<DiagnosticLine>() : list.Clone();
+            lines = initialLines == null ? new List<DiagnosticLine>() : initialLines.Clone();
 
             // The derived values are made by a second factory, so the ResetIsChanged call after
             // loading and the factory Dispose call both leave them untouched.
-            var propertyFactory2 = new PropertyFactory<MultiHzStandardTympanometry>(OnPropertyChangedEvent);
+            var derivedPropertyFactory = new PropertyFactory<MultiHzStandardTympanometry>(OnPropertyChangedEvent);
             // Each derived value is computed from the working copy built above, not from the
             // property, so it matches what Add and Remove will later change.
-            propertyFactory2.CreateProperty(AdmittanceStatusPropertyName, out admittanceStatusProperty, FindAdmittanceStatus(lines));
-            propertyFactory2.CreateProperty(PressureRangePropertyName, out pressureRangeProperty, FindPressureRange(lines));
+            derivedPropertyFactory.CreateProperty(AdmittanceStatusPropertyName, out admittanceStatusProperty, FindAdmittanceStatus(lines));
+            derivedPropertyFactory.CreateProperty(PressureRangePropertyName, out pressureRangeProperty, FindPressureRange(lines));
             // Unit and the admittance label read admittanceStatusProperty, so they must be created
             // after it.
-            propertyFactory2.CreateProperty(UnitPropertyName, out unitProperty, FindUnit(admittanceStatusProperty.Value, ProbeTone));
-            propertyFactory2.CreateProperty(EarCanalVolumeOrC1LabelPropertyName, out earCanalVolumeOrC1LabelProperty, Tympanometry.FindEarCanalVolumeOrC1Label(baselineStatusProperty.Value));
-            propertyFactory2.CreateProperty(AdmittanceStatusLabelPropertyName, out admittanceStatusLabelProperty, FindAdmittanceStatusLabel(baselineStatusProperty.Value, admittanceStatusProperty.Value));
-            propertyFactory2.CreateProperty(PressureRatePropertyName, out pressureRateProperty, FindPressureRate(lines));
-            propertyFactory2.CreateProperty(SweepDirectionPropertyName, out sweepDirectionProperty, FindSweepDirection(lines));
+            derivedPropertyFactory.CreateProperty(UnitPropertyName, out unitProperty, FindUnit(admittanceStatusProperty.Value, ProbeTone));
+            derivedPropertyFactory.CreateProperty(EarCanalVolumeOrC1LabelPropertyName, out earCanalVolumeOrC1LabelProperty, Tympanometry.FindEarCanalVolumeOrC1Label(baselineStatusProperty.Value));
+            derivedPropertyFactory.CreateProperty(AdmittanceStatusLabelPropertyName, out admittanceStatusLabelProperty, FindAdmittanceStatusLabel(baselineStatusProperty.Value, admittanceStatusProperty.Value));
+            derivedPropertyFactory.CreateProperty(PressureRatePropertyName, out pressureRateProperty, FindPressureRate(lines));
+            derivedPropertyFactory.CreateProperty(SweepDirectionPropertyName, out sweepDirectionProperty, FindSweepDirection(lines));
             MyPropertyChanged += OnMyPropertyChanged;
         }
 
@@ -283,8 +283,8 @@ namespace ValbeLia.DorbeNex.Domain.ModelEntities
         public bool Remove(DiagnosticLine diagnosticLine)
         {
             // Derived values are recomputed only when something was actually removed.
-            var flag = lines.Remove(diagnosticLine);
-            if (flag)
+            var removed = lines.Remove(diagnosticLine);
+            if (removed)
             {
                 linesProperty.Value = lines.Clone();
                 admittanceStatusProperty.Value = FindAdmittanceStatus(lines);
@@ -292,7 +292,7 @@ namespace ValbeLia.DorbeNex.Domain.ModelEntities
                 pressureRateProperty.Value = FindPressureRate(lines);
                 sweepDirectionProperty.Value = FindSweepDirection(lines);
             }
-            return flag;
+            return removed;
         }
 
         private void OnMyPropertyChanged(string propertyName)
@@ -319,8 +319,8 @@ namespace ValbeLia.DorbeNex.Domain.ModelEntities
         {
             // Only the data format "1.0" is accepted. Any other value, including a missing one,
             // throws with the moniker so older code refuses newer data.
-            objectSource.Choose("Version", out string text);
-            if (text == VersionValue)
+            objectSource.Choose("Version", out string version);
+            if (version == VersionValue)
             {
                 return new DeserializerValueChooser<MultiHzStandardTympanometry>(objectSource);
             }
