@@ -7,7 +7,6 @@ namespace EvnoVik.Queries
     public static partial class QueryComponent
     {
         #region FF + HC (MASK, MASK_NR, MASK_TEMPLATE)
-        /// <x key="GetFFHearConditionAndFFPointsInTheSameLocation">Assembly=EvnoVik; Class=EvnoVik.Queries.QueryComponent; Method=GetFFHearConditionAndFFPointsInTheSameLocation</x>
         public static IEnumerable<AudTonePointRecord> GetFFHearConditionAndFFPointsInTheSameLocation(HearingConditionDevice hc, PureToneDataPureToneTest test, EarSide earSide, int intensityLevel, int frequency, bool bothSide, out bool hasBoth)
         {
             // When no group has this level, FirstOrDefault yields a default pair whose Value is
@@ -65,7 +64,6 @@ namespace EvnoVik.Queries
         /// <param name="hearingCondition"></param>
         /// <param name="hasBoth">if colored points exists</param>
         /// <returns></returns>
-        /// <x key="GetBlackFFAndColoredFFInTheSameLocation">Assembly=EvnoVik; Class=EvnoVik.Queries.QueryComponent; Method=GetBlackFFAndColoredFFInTheSameLocation</x>
         public static IEnumerable<AudTonePointRecord> GetBlackFFAndColoredFFInTheSameLocation(PureToneDataPureToneTest test, EarSide earSide, int intensityLevel, int frequency, HearingConditionDevice hearingCondition, bool bothSide, out bool hasBoth)
         {
             var samePoints = GetFFIntensityLevelPointsDictionaryByFrequency(test, earSide, frequency, hearingCondition, bothSide).FirstOrDefault(p => p.Key == intensityLevel).Value;
@@ -78,7 +76,6 @@ namespace EvnoVik.Queries
         }
 
         //search and mark for Black FF and Colored FF overlap type
-        /// <x key="MarkBlackFFColoredFFOverlapType">Assembly=EvnoVik; Class=EvnoVik.Queries.QueryComponent; Method=MarkBlackFFColoredFFOverlapType</x>
         public static IEnumerable<AudTonePointRecord> MarkBlackFFColoredFFOverlapType(PureToneDataPureToneTest test, int dbLevel, int frequency, HearingConditionDevice hearingCondition)
         {
             var hasBoth = false;
@@ -105,7 +102,6 @@ namespace EvnoVik.Queries
         //get two colored points that come from both side, get the ff points
         //it search the points that in the same location
         //Get both Speaker points, point group filter by frequency and level
-        /// <x key="GetTwoSideFFPointsInTheSameLocation">Assembly=EvnoVik; Class=EvnoVik.Queries.QueryComponent; Method=GetTwoSideFFPointsInTheSameLocation</x>
         public static IEnumerable<AudTonePointRecord> GetTwoSideFFPointsInTheSameLocation(PureToneDataPureToneTest test, EarSide earSide, int intensityLevel, int frequency, HearingConditionDevice hearingCondition, bool bothSide, out bool hasBoth)
         {
             var ffTwoSidePoints = GetFFIntensityLevelPointsDictionaryByFrequency(test, earSide, frequency, hearingCondition, bothSide).FirstOrDefault(p => p.Key == intensityLevel).Value;
@@ -119,7 +115,6 @@ namespace EvnoVik.Queries
         }
 
         //overlapping of FF+HC that have payout on white and masking on red from both side
-        /// <x key="MarkFFPointsOverlapType">Assembly=EvnoVik; Class=EvnoVik.Queries.QueryComponent; Method=MarkFFPointsOverlapType</x>
         public static void MarkFFPointsOverlapType(PureToneDataPureToneTest test, int dbLevel, int frequency, HearingConditionDevice hearingCondition)
         {
             // Order matters: the first call resets the same-kind flags of all occluded points,
@@ -136,7 +131,6 @@ namespace EvnoVik.Queries
         /// <param name="dbLevel"></param>
         /// <param name="frequency"></param>
         /// <returns></returns>
-        /// <x key="MarkFFHearConditionFFOverlapType">Assembly=EvnoVik; Class=EvnoVik.Queries.QueryComponent; Method=MarkFFHearConditionFFOverlapType</x>
         public static IEnumerable<AudTonePointRecord> MarkFFHearConditionFFOverlapType(HearingConditionDevice hc, PureToneDataPureToneTest test, int dbLevel, int frequency)
         {
             var hasBoth = false;
@@ -160,7 +154,6 @@ namespace EvnoVik.Queries
         }
 
         //overlapping of Free Field that have payout on white and masking on red from both side
-        /// <x key="MarkTwoColoredFFFromBothSideOverlapType">Assembly=EvnoVik; Class=EvnoVik.Queries.QueryComponent; Method=MarkTwoColoredFFFromBothSideOverlapType</x>
         public static IEnumerable<AudTonePointRecord> MarkTwoColoredFFFromBothSideOverlapType(PureToneDataPureToneTest test, int dbLevel, int frequency, HearingConditionDevice hearingCondition)
         {
             var hasBoth = false;
@@ -226,7 +219,6 @@ namespace EvnoVik.Queries
         /// <param name="test"></param>
         /// <param name="dbLevel"></param>
         /// <param name="frequency"></param>
-        /// <x key="MarkMclUclTinnBlackSymColoredSymOverlapType">Assembly=EvnoVik; Class=EvnoVik.Queries.QueryComponent; Method=MarkMclUclTinnBlackSymColoredSymOverlapType</x>
         public static IEnumerable<AudTonePointRecord> MarkMclUclTinnBlackSymColoredSymOverlapType(PureToneDataPureToneTest test, int dbLevel, int frequency)
         {
             var hasBoth = false;
@@ -282,7 +274,6 @@ namespace EvnoVik.Queries
         /// <param name="frequency"></param>
         /// <param name="hasBoth"> if colored points exists</param>
         /// <returns></returns>
-        /// <x key="GetMclUclTinnBlackSymAndColoredSymInTheSameLocation">Assembly=EvnoVik; Class=EvnoVik.Queries.QueryComponent; Method=GetMclUclTinnBlackSymAndColoredSymInTheSameLocation</x>
         public static IEnumerable<AudTonePointRecord> GetMclUclTinnBlackSymAndColoredSymInTheSameLocation(PureToneDataPureToneTest test, EarSide earSide, int intensityLevel, int frequency, bool bothSide, out bool hasBoth)
         {
             var samePoints = GetMclUclTinnIntensityLevelPointsDictionaryByFrequency(test, earSide, frequency, bothSide).FirstOrDefault(p => p.Key == intensityLevel).Value;
@@ -307,7 +298,6 @@ namespace EvnoVik.Queries
         /// <param name="frequency"></param>
         /// <param name="hasBoth"></param>
         /// <returns></returns>
-        /// <x key="GetMclUclTinnTwoSidePointsInTheSameLocation">Assembly=EvnoVik; Class=EvnoVik.Queries.QueryComponent; Method=GetMclUclTinnTwoSidePointsInTheSameLocation</x>
         public static IEnumerable<AudTonePointRecord> GetMclUclTinnTwoSidePointsInTheSameLocation(PureToneDataPureToneTest test, EarSide earSide, int intensityLevel, int frequency, bool bothSide, out bool hasBoth)
         {
             var ffTwoSidePoints = GetMclUclTinnIntensityLevelPointsDictionaryByFrequency(test, earSide, frequency, bothSide).FirstOrDefault(p => p.Key == intensityLevel).Value;
@@ -320,7 +310,6 @@ namespace EvnoVik.Queries
 
         //query for the AC and BC points in the same location
         //input points must be grouped data with the same Y-axes value and X-axes value
-        /// <x key="GetACBCPointsInTheSameLocation">Assembly=EvnoVik; Class=EvnoVik.Queries.QueryComponent; Method=GetACBCPointsInTheSameLocation</x>
         public static IEnumerable<AudTonePointRecord> GetACBCPointsInTheSameLocation(IEnumerable<AudTonePointRecord> allPoints, out bool hasBoth)
         {
             // Only HL tests take part, and only air- or bone-conduction symbols. The input must
