@@ -141,10 +141,10 @@ namespace EvnoVik.Queries
         public static DataPosition GetDataPositionsFromAPoint( AudTonePointRecord dataPoint, bool overlaidGraph)
         {
             // Right-ear points are shifted by this negative value and left-ear points by the
-            // positive bcAixsOffsetR, so bone symbols of the two ears move away from each other;
+            // positive bcAixsOffsetL, so bone symbols of the two ears move away from each other;
             // the Israel symbol set spreads them further (-14/13 instead of -8/8).
-            var bcAixsOffset = SymbolSet.IsIsraelSet ? -14 : -8;
-             var bcAixsOffsetR = SymbolSet.IsIsraelSet ? 13 : 8;
+            var bcAixsOffsetR = SymbolSet.IsIsraelSet ? -14 : -8;
+             var bcAixsOffsetL = SymbolSet.IsIsraelSet ? 13 : 8;
 
             var acAixsOffsetR = -3;
             var acAixsOffsetL = 3;
@@ -153,8 +153,8 @@ namespace EvnoVik.Queries
 
             // Both values are negative and are only ever used as Y offsets. An unassigned bone
             // point with no response moves by -11, and every other shifted bone point moves by -8.
-            var tempAixsOffsetR = -8;
-            var tempAixsOffsetL = -11;
+            var bcYAixsOffset = -8;
+            var bcNoResponseYAixsOffset = -11;
 
             var xAixsOffsetFactor = 0;
             var yAixsOffset = 0;
@@ -176,11 +176,11 @@ namespace EvnoVik.Queries
                     // also has a same-kind overlap.
                     if (dataPoint.ConductionType == SymbolConductionTypes.BCForehead && !dataPoint.Wrapper.Condition.Masked && hasSameSideOverlap)
                     {
-                        yAixsOffset = tempAixsOffsetR;
+                        yAixsOffset = bcYAixsOffset;
                     }
                     else if (dataPoint.IsBCUnassigned && hasSameSideOverlap)
                     {
-                        yAixsOffset = dataPoint.TonePointStatus == PointStatus.UnassignedNoResponse ? tempAixsOffsetL : tempAixsOffsetR;
+                        yAixsOffset = dataPoint.TonePointStatus == PointStatus.UnassignedNoResponse ? bcNoResponseYAixsOffset : bcYAixsOffset;
                     }
                     else if ((hasSameSideOverlap || hasSameSideSameKindOverlap) && dataPoint.Wrapper.Condition.EarSide == EarSide.Right)
                     {
@@ -217,7 +217,7 @@ namespace EvnoVik.Queries
                             // Every conduction type not listed above (free field and the aided, CI
                             // and BA free-field kinds) takes the bone offset here, whichever
                             // overlap flag triggered the branch.
-                            xAixsOffsetFactor = bcAixsOffset;
+                            xAixsOffsetFactor = bcAixsOffsetR;
                         }
                     }
                     else if ((hasSameSideOverlap || hasSameSideSameKindOverlap) && dataPoint.Wrapper.Condition.EarSide == EarSide.Left)
@@ -250,7 +250,7 @@ namespace EvnoVik.Queries
                         }
                         else
                         {
-                            xAixsOffsetFactor = bcAixsOffsetR;
+                            xAixsOffsetFactor = bcAixsOffsetL;
                         }
                     }
                 }
@@ -269,11 +269,11 @@ namespace EvnoVik.Queries
                     // flags.
                     if (dataPoint.ConductionType == SymbolConductionTypes.BCForehead && !dataPoint.Wrapper.Condition.Masked && (hasOdOverlap || hasSameSideOverlap))
                     {
-                        yAixsOffset = tempAixsOffsetR;
+                        yAixsOffset = bcYAixsOffset;
                     }
                     else if (dataPoint.IsBCUnassigned && (hasOdOverlap || hasSameSideOverlap))
                     {
-                        yAixsOffset = dataPoint.TonePointStatus == PointStatus.UnassignedNoResponse ? tempAixsOffsetL : tempAixsOffsetR;
+                        yAixsOffset = dataPoint.TonePointStatus == PointStatus.UnassignedNoResponse ? bcNoResponseYAixsOffset : bcYAixsOffset;
                     }
                     else if ((hasOdOverlap || hasOdSameKindOverlap || hasSameSideOverlap || hasSameSideSameKindOverlap) && dataPoint.Wrapper.Condition.EarSide == EarSide.Right)
                     {
@@ -303,7 +303,7 @@ namespace EvnoVik.Queries
                         }
                         else
                         {
-                            xAixsOffsetFactor = bcAixsOffset;
+                            xAixsOffsetFactor = bcAixsOffsetR;
                         }
                     }
                     else if ((hasOdOverlap || hasOdSameKindOverlap || hasSameSideOverlap || hasSameSideSameKindOverlap) && dataPoint.Wrapper.Condition.EarSide == EarSide.Left)
@@ -334,7 +334,7 @@ namespace EvnoVik.Queries
                         }
                         else
                         {
-                            xAixsOffsetFactor = bcAixsOffsetR;
+                            xAixsOffsetFactor = bcAixsOffsetL;
                         }
                     }
                 }
