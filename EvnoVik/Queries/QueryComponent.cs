@@ -26,8 +26,7 @@ namespace EvnoVik.Queries
         {
             var relatedPoints = GetAudTonePointRdsOneTestForCharting( test, earSide, overlaidGraph);
 
-            var dtPostsions = GetDataPositions( relatedPoints, overlaidGraph);
-            return dtPostsions;
+            return GetDataPositions( relatedPoints, overlaidGraph);
         }
 
         public static List<DataPosition> GetDataPositionsForChartingInSpeechView( PureToneDataPureToneTest test, EarSide earSide, bool overlaidGraph = false)
@@ -36,15 +35,13 @@ namespace EvnoVik.Queries
             // result stays null, and GetDataPositions turns that into an empty list.
             var relatedPoints = GetAudTonePointRdsOneTestForCharting( test, earSide, overlaidGraph)?.Where( p => p.ConductionType.IsACConduction());
 
-            var dtPostsions = GetDataPositions( relatedPoints, overlaidGraph);
-            return dtPostsions;
+            return GetDataPositions( relatedPoints, overlaidGraph);
         }
 
         public static List<DataPosition> GetDataPositionsAllTestForCharting( PureToneData data, EarSide earSide, bool overlaidGraph = false)
         {
             var relatedPoints = GetAudTonePointRdsAllTestForCharting( data, earSide, overlaidGraph);
-            var dtPostsions = GetDataPositions( relatedPoints, overlaidGraph);
-            return dtPostsions;
+            return GetDataPositions( relatedPoints, overlaidGraph);
         }
 
         /// <summary>
@@ -368,7 +365,7 @@ namespace EvnoVik.Queries
             }
 
             var bitmap = GetBitmapForPoint(dataPoint);
-            var dtPostsion = new DataPosition(
+            return new DataPosition(
                 dataPoint.StimulusFrequency,
                 dataPoint.StimulusLevel,
                 dataPoint.CreationIndex,
@@ -377,7 +374,6 @@ namespace EvnoVik.Queries
                 yAixsOffset,
                 bitmap
                 ) { Visible = visible, Tag = dataPoint.Tag };
-            return dtPostsion;
         }
 
         private static Bitmap GetBitmapForPoint( AudTonePointRecord dataPoint)
@@ -406,8 +402,7 @@ namespace EvnoVik.Queries
                }
             }
 
-            var dictObd = dict.OrderBy( i => i.Key.X).ThenBy( j => j.Key.Y).ToDictionary( p => p.Key, p => p.Value);
-            return dictObd;
+            return dict.OrderBy( i => i.Key.X).ThenBy( j => j.Key.Y).ToDictionary( p => p.Key, p => p.Value);
         }
 
         public static IEnumerable<PtaData> GetPtaDataCollection(PureToneData ptData)
@@ -424,8 +419,7 @@ namespace EvnoVik.Queries
 
             // Air conductor and insert phone both count as AC, and the first matching non-null
             // entry wins.
-            var dt = ptaDataList.FirstOrDefault(p => p != null && p.EarSide == earSide && (p.StimulusSignalOutput == SignalOutputTypeDevice.AirConductor || p.StimulusSignalOutput== SignalOutputTypeDevice.InsertPhone));
-            return dt;
+            return ptaDataList.FirstOrDefault(p => p != null && p.EarSide == earSide && (p.StimulusSignalOutput == SignalOutputTypeDevice.AirConductor || p.StimulusSignalOutput== SignalOutputTypeDevice.InsertPhone));
         }
 
         public static PtaData GetBCPta(IEnumerable<PtaData> ptaDataList, EarSide earSide, bool isMastoidBC)
@@ -615,8 +609,7 @@ namespace EvnoVik.Queries
                 return null;
             }
 
-            var dt = siiDataList.FirstOrDefault( p => p != null && p.EarSide == earSide);
-            return dt;
+            return siiDataList.FirstOrDefault( p => p != null && p.EarSide == earSide);
         }
 
         public static string GetSiiValue(IEnumerable<SiiData> siiDataList, EarSide earSide)
