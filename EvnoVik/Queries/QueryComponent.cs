@@ -211,9 +211,9 @@ namespace EvnoVik.Queries
                         }
                         else
                         {
-                            // Every conduction type not listed above (free field and the aided, CI
-                            // and BA free-field kinds) takes the bone offset here, whichever
-                            // overlap flag triggered the branch.
+                            // Every conduction type not listed above (the phone and bone kinds)
+                            // takes the bone offset here, whichever overlap flag triggered the
+                            // branch.
                             xAixsOffsetFactor = bcAixsOffsetR;
                         }
                     }
