@@ -302,13 +302,13 @@ namespace EvnoVik.Queries
                     && curveType != SymbolConductionTypes.HFPhone
                     && curveType != SymbolConductionTypes.InsertPhone)
                 {
-                    var points = conductionTypePointsDic[curveType].Cast<AudTonePointRecord>().ToList();
+                    var points = conductionTypePointsDic[curveType].ToList();
                     nameCurvePair = new KeyValuePair<int, List<AudTonePointRecord>>(curveId, points);
                     nameCurveList.Add(nameCurvePair);
                 }
                 else
                 {
-                    var points = conductionTypePointsDic[curveType].Cast<AudTonePointRecord>().ToList();
+                    var points = conductionTypePointsDic[curveType].ToList();
                     innerACPoints = innerACPoints.Concat(points).ToList();
                 }
             }
