@@ -13,7 +13,7 @@ namespace EvnoVik.Queries
 {
     public static partial class QueryComponent
     {
-              public static Dictionary<SymbolConductionTypes, List<AudTonePointRecord>> GetConductionTypeVisiblePointsDictionaryForTest(PureToneDataPureToneTest test
+        public static Dictionary<SymbolConductionTypes, List<AudTonePointRecord>> GetConductionTypeVisiblePointsDictionaryForTest(PureToneDataPureToneTest test
                                                                                      , EarSide earSide, int? startFreq, int? endFreq)
         {
             if (test == null)
