@@ -372,13 +372,13 @@ namespace EvnoVik.Queries
 
                 // A pair is joined only when neither point is a no-response (including occluded
                 // no-response) or vibrotactile point. Such points stay unconnected on both sides.
-                bool filted = rowPre.TonePointStatus != PointStatus.NoResponse
+                bool canJoin = rowPre.TonePointStatus != PointStatus.NoResponse
                     && rowPre.TonePointStatus != PointStatus.NonTestEarOccludedNoResponse
                     && rowNext.TonePointStatus != PointStatus.NoResponse
                     && rowNext.TonePointStatus != PointStatus.NonTestEarOccludedNoResponse
                     && !rowPre.VibroTactile && !rowNext.VibroTactile;
 
-                if (filted)
+                if (canJoin)
                 {
                     int sfPrevious = rowPre.StimulusFrequency;
                     int sfNext = rowNext.StimulusFrequency;
@@ -409,8 +409,8 @@ namespace EvnoVik.Queries
                         }
                         else if (!helper.IsPrimaryFrequency(sfPrevious))
                         {
-                            int nextFreq = helper.FullRange.ToList().IndexOf(sfPrevious) + 1;
-                            nextPrimaryFreq = helper.FullRange[nextFreq];
+                            int nextIndex = helper.FullRange.ToList().IndexOf(sfPrevious) + 1;
+                            nextPrimaryFreq = helper.FullRange[nextIndex];
                             if (sfNext == nextPrimaryFreq)
                             {
                                 rowPre.Wrapper.LineIndexH = lineIndex;

@@ -64,12 +64,12 @@ namespace EvnoVik.Queries
 
             // Groups keyed -1 are dropped. Below, groups of one point, or of three or more, make
             // no segment.
-            var array = allLinePositions.GroupBy(i => i.LineGroupIndex).Where(p => p.Key != -1);
-            bool ub = allPontsForACurve.ElementAt(0).Wrapper.UseBlackSFWithLetter;
-            foreach (var one in array.Where(i => i.Count() == 2))
+            var lineGroups = allLinePositions.GroupBy(i => i.LineGroupIndex).Where(p => p.Key != -1);
+            bool useBlackSfWithLetter = allPontsForACurve.ElementAt(0).Wrapper.UseBlackSFWithLetter;
+            foreach (var lineGroup in lineGroups.Where(i => i.Count() == 2))
             {
                 // Ordering by X (frequency) makes the start point the lower-frequency end.
-                var sorted = one.OrderBy(p => p.X);
+                var sorted = lineGroup.OrderBy(p => p.X);
                 DataPosition startPos = sorted.ElementAt(0);
                 DataPosition endPos = sorted.ElementAt(1);
                 string conductType = "";
@@ -83,15 +83,15 @@ namespace EvnoVik.Queries
                 {
                     conductType = allPontsForACurve.ElementAt(0).ConductionType.ToString();
                 }
-                bool applyBilaturalLogic = ub ? allPontsForACurve.ElementAt(0).Wrapper.Condition.ApplyBilateralLogic : false;
+                bool applyBilaturalLogic = useBlackSfWithLetter ? allPontsForACurve.ElementAt(0).Wrapper.Condition.ApplyBilateralLogic : false;
                 // When UseBlackSFWithLetter is set and bilateral logic applies, this stays false
                 // and UsingBlackSymbol is not called.
-                bool usingBlackSF = (!ub || (ub && !applyBilaturalLogic)) ? allPontsForACurve.ElementAt(0).UsingBlackSymbol(allPontsForACurve.ElementAt(0).Wrapper.Condition.TestType) : false;
+                bool usingBlackSF = (!useBlackSfWithLetter || (useBlackSfWithLetter && !applyBilaturalLogic)) ? allPontsForACurve.ElementAt(0).UsingBlackSymbol(allPontsForACurve.ElementAt(0).Wrapper.Condition.TestType) : false;
                 LinePosition lp = null;
                 EarSide side = allPontsForACurve.ElementAt(0).Wrapper.Condition.EarSide;
                 // On overlaid charts, black sound-field or bilateral curves are shared by both
                 // ears, so the side becomes Both.
-                if (((!ub && usingBlackSF) || (ub && applyBilaturalLogic)) && overlaid)
+                if (((!useBlackSfWithLetter && usingBlackSF) || (useBlackSfWithLetter && applyBilaturalLogic)) && overlaid)
                 {
                     side = EarSide.Both;
                 }
@@ -440,27 +440,27 @@ namespace EvnoVik.Queries
         private static List<AudTonePointRecord> GetAllBlackSFPointFromDictionary(string strKey, Dictionary<string, List<AudTonePointRecord>> leftNameCurveDictionary, Dictionary<string, List<AudTonePointRecord>> rightNameCurveDictionary)
         {
             // When the key is missing, FirstOrDefault yields a default pair whose Value is null.
-            List<AudTonePointRecord> ffCIUn = leftNameCurveDictionary != null ? leftNameCurveDictionary.FirstOrDefault(p => p.Key == strKey).Value : null;
-            if (ffCIUn != null)
+            List<AudTonePointRecord> leftPoints = leftNameCurveDictionary != null ? leftNameCurveDictionary.FirstOrDefault(p => p.Key == strKey).Value : null;
+            if (leftPoints != null)
             {
                 leftNameCurveDictionary.Remove(strKey);
             }
-            List<AudTonePointRecord> rightffCIUn = rightNameCurveDictionary != null ? rightNameCurveDictionary.FirstOrDefault(p => p.Key == strKey).Value : null;
-            if (rightffCIUn != null)
+            List<AudTonePointRecord> rightPoints = rightNameCurveDictionary != null ? rightNameCurveDictionary.FirstOrDefault(p => p.Key == strKey).Value : null;
+            if (rightPoints != null)
             {
                 rightNameCurveDictionary.Remove(strKey);
             }
             // Concat is used only when both ears have points. Otherwise the single non-empty side
             // is copied.
-            if (ffCIUn != null && ffCIUn.Any() && rightffCIUn != null && rightffCIUn.Any())
+            if (leftPoints != null && leftPoints.Any() && rightPoints != null && rightPoints.Any())
             {
-                return ffCIUn.Concat(rightffCIUn).ToList();
+                return leftPoints.Concat(rightPoints).ToList();
             }
-            else if (ffCIUn != null && ffCIUn.Any())
+            else if (leftPoints != null && leftPoints.Any())
             {
-                return ffCIUn.ToList();
+                return leftPoints.ToList();
             }
-            return rightffCIUn != null ? rightffCIUn.ToList() : null;
+            return rightPoints != null ? rightPoints.ToList() : null;
         }
 
         public static IEnumerable<LinePosition> GetLinePositionsForCharting2(EvnoVik.Queries.PureToneDataPureToneTest test, EarSide earSide, int startFreq, int endFreq
