@@ -105,12 +105,10 @@ namespace EvnoVik.Queries
         public static IEnumerable<AudTonePointRecord> GetTwoSideFFPointsInTheSameLocation(PureToneDataPureToneTest test, EarSide earSide, int intensityLevel, int frequency, HearingConditionDevice hearingCondition, bool bothSide, out bool hasBoth)
         {
             var ffTwoSidePoints = GetFFIntensityLevelPointsDictionaryByFrequency(test, earSide, frequency, hearingCondition, bothSide).FirstOrDefault(p => p.Key == intensityLevel).Value;
-            // The variable names assume earSide is Left; the split is really this ear against the
-            // opposite ear.
-            var leftTestEarLeftSpeakerPoints = ffTwoSidePoints?.Where(p => p.Wrapper.Condition.EarSide == earSide);
-            var rightTestEarRightSpeakerPoints = ffTwoSidePoints?.Where(p => p.Wrapper.Condition.EarSide == earSide.OppositeSideEar());
+            var thisEarPoints = ffTwoSidePoints?.Where(p => p.Wrapper.Condition.EarSide == earSide);
+            var otherEarPoints = ffTwoSidePoints?.Where(p => p.Wrapper.Condition.EarSide == earSide.OppositeSideEar());
             // Needs points from both ears at the same frequency and level.
-            hasBoth = (leftTestEarLeftSpeakerPoints != null && leftTestEarLeftSpeakerPoints.Any() && rightTestEarRightSpeakerPoints != null && rightTestEarRightSpeakerPoints.Any());
+            hasBoth = (thisEarPoints != null && thisEarPoints.Any() && otherEarPoints != null && otherEarPoints.Any());
             return OrderPointsByImageIndex(earSide, ffTwoSidePoints);
         }
 
@@ -246,16 +244,14 @@ namespace EvnoVik.Queries
             var samePoints = GetMclUclTinnTwoSidePointsInTheSameLocation(test, EarSide.Left, dbLevel, frequency, true, out hasBoth);
             if (samePoints == null) return null;
 
-            // Despite the name, these are all non-black symbols at the location, whatever their
-            // output.
-            var ffPoints = samePoints.Where(p => !p.UsingBlackSymbol(p.Wrapper.Condition.TestType));
-            if (ffPoints == null) return null;
+            var coloredPoints = samePoints.Where(p => !p.UsingBlackSymbol(p.Wrapper.Condition.TestType));
+            if (coloredPoints == null) return null;
             // Only the left test ear is marked, so each two-sided pair is flagged once.
-            var overlapPoints = ffPoints.Where(p => p != null && p.Wrapper.Condition.EarSide == EarSide.Left);//only get the left test ear ff
+            var overlapPoints = coloredPoints.Where(p => p != null && p.Wrapper.Condition.EarSide == EarSide.Left);//only get the left test ear ff
             if (overlapPoints == null) return null;
             if (overlapPoints.Any() && hasBoth)
             {
-                MarkPointsSameKindOverlapType(ffPoints, overlapPoints, false);
+                MarkPointsSameKindOverlapType(coloredPoints, overlapPoints, false);
                 return overlapPoints;
             }
 
@@ -301,9 +297,9 @@ namespace EvnoVik.Queries
         public static IEnumerable<AudTonePointRecord> GetMclUclTinnTwoSidePointsInTheSameLocation(PureToneDataPureToneTest test, EarSide earSide, int intensityLevel, int frequency, bool bothSide, out bool hasBoth)
         {
             var ffTwoSidePoints = GetMclUclTinnIntensityLevelPointsDictionaryByFrequency(test, earSide, frequency, bothSide).FirstOrDefault(p => p.Key == intensityLevel).Value;
-            var leftTestEarLeftSpeakerPoints = ffTwoSidePoints?.Where(p => p.Wrapper.Condition.EarSide == earSide);
-            var rightTestEarRightSpeakerPoints = ffTwoSidePoints?.Where(p => p.Wrapper.Condition.EarSide == earSide.OppositeSideEar());
-            hasBoth = (leftTestEarLeftSpeakerPoints != null && leftTestEarLeftSpeakerPoints.Any() && rightTestEarRightSpeakerPoints != null && rightTestEarRightSpeakerPoints.Any());
+            var thisEarPoints = ffTwoSidePoints?.Where(p => p.Wrapper.Condition.EarSide == earSide);
+            var otherEarPoints = ffTwoSidePoints?.Where(p => p.Wrapper.Condition.EarSide == earSide.OppositeSideEar());
+            hasBoth = (thisEarPoints != null && thisEarPoints.Any() && otherEarPoints != null && otherEarPoints.Any());
             return OrderPointsByImageIndex(earSide, ffTwoSidePoints);
         }
         #endregion
