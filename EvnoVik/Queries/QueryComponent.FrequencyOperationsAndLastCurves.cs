@@ -549,16 +549,16 @@ namespace EvnoVik.Queries
             {
                 if (!maskUnmaskCoexist)
                 {
-                    lastcurve = GetAllPointsByCategory(test, testCondition.EarSide, testCondition.StimulusSignalOutput, testCondition.Masked).ToList(); ;
+                    lastcurve = GetAllPointsByCategory(test, testCondition.EarSide, testCondition.StimulusSignalOutput, testCondition.Masked).ToList();
                 }
                 else
                 {
-                    lastcurve = GetAllPointsByCategory(test, testCondition.EarSide, testCondition.StimulusSignalOutput).ToList(); ;
+                    lastcurve = GetAllPointsByCategory(test, testCondition.EarSide, testCondition.StimulusSignalOutput).ToList();
                 }
             }
             else if (testCondition.StimulusSignalOutput == SignalOutputTypeDevice.BoneConductorForehead)
             {
-                lastcurve = GetAllPointsByCategory(test, testCondition.EarSide, testCondition.StimulusSignalOutput, testCondition.Masked).ToList(); ;
+                lastcurve = GetAllPointsByCategory(test, testCondition.EarSide, testCondition.StimulusSignalOutput, testCondition.Masked).ToList();
             }
             //3. HA and CI condition same as aircon
             else if (testCondition.StimulusSignalOutput == SignalOutputTypeDevice.FreeField && (testCondition.HearingCondition == HearingConditionDevice.Aided ||
