@@ -33,10 +33,10 @@ namespace EvnoVik.Queries
                     // merged into that type, so both are judged as one pair below.
                     var lastACResult = acConductionPoints.SelectMany(p => p.Value).OrderBy(r => r.CreationIndex).LastOrDefault();
 
-                    var visibleCond = acConductionPoints.FirstOrDefault(p => p.Key != lastACResult?.ConductionType);
+                    var otherACGroup = acConductionPoints.FirstOrDefault(p => p.Key != lastACResult?.ConductionType);
 
-                    conductionPointsDic.Remove(visibleCond.Key);
-                    conductionPointsDic[lastACResult.ConductionType] = conductionPointsDic[lastACResult.ConductionType].Concat(visibleCond.Value).ToList();
+                    conductionPointsDic.Remove(otherACGroup.Key);
+                    conductionPointsDic[lastACResult.ConductionType] = conductionPointsDic[lastACResult.ConductionType].Concat(otherACGroup.Value).ToList();
                 }
                 // Sound-field types and forehead BC never take part, and neither does AC when the
                 // UK symbol set applies.
