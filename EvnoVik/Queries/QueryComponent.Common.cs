@@ -75,7 +75,7 @@ namespace EvnoVik.Queries
         public static IEnumerable<AudTonePointRecord> GetOneSideStardardHzACPointsFromTest(PureToneDataPureToneTest toneTest, EarSide earSide)
         {
             var helper = new Frequencies();
-            var onesidePoints = GetOneSidePointsFromPureToneTest(toneTest, earSide, needCalculations:true);
+            var onesidePoints = GetOneSidePointsFromPureToneTest(toneTest, earSide, visibleOnly:true);
             if (onesidePoints == null)
                 return null;
 

@@ -19,7 +19,7 @@ namespace EvnoVik.ModelData.PureTone
         /// </summary>
         protected IEnumerable<AudTonePointRecord> GetPointsForCalculation(EarSide earSide)
         {
-            var oneSidePoints = QueryComponent.GetOneSideStardardHzPointsFromPureToneTest(HLTest, earSide, needCalculations: true)?.Where(
+            var oneSidePoints = QueryComponent.GetOneSideStardardHzPointsFromPureToneTest(HLTest, earSide, visibleOnly: true)?.Where(
                 p => p != null && p.IsACConduction).ToList();
 
             //Exclude vibroTactile
