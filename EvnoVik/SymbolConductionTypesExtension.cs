@@ -10,19 +10,15 @@ namespace EvnoVik
     {
         public static bool IsACConduction(this SymbolConductionTypes conduction)
         {
-            var ret = conduction == SymbolConductionTypes.Phone ||
+            return conduction == SymbolConductionTypes.Phone ||
                 conduction == SymbolConductionTypes.HFPhone ||
                 conduction == SymbolConductionTypes.InsertPhone;
-
-            return ret;
         }
 
         public static bool IsBCConduction(this SymbolConductionTypes conduction)
         {
-            var ret = conduction == SymbolConductionTypes.BC ||
+            return conduction == SymbolConductionTypes.BC ||
                 conduction == SymbolConductionTypes.BCForehead;
-
-            return ret;
         }
 
         /// <summary>
@@ -31,15 +27,13 @@ namespace EvnoVik
         /// </summary>
         public static bool IsFFConduction(this SymbolConductionTypes conduction)
         {
-            var ret = conduction == SymbolConductionTypes.FF ||
+            return conduction == SymbolConductionTypes.FF ||
                 conduction == SymbolConductionTypes.FFAided ||
                 conduction == SymbolConductionTypes.FFAided2 ||
                 conduction == SymbolConductionTypes.FFCI ||
                 conduction == SymbolConductionTypes.FFCI2 ||
                 conduction == SymbolConductionTypes.FFBA ||
                 conduction == SymbolConductionTypes.FFBA2;
-
-            return ret;
         }
 
         /// <summary>
@@ -47,9 +41,7 @@ namespace EvnoVik
         /// </summary>
         public static bool IsUnaidedFFConduction(this SymbolConductionTypes conduction)
         {
-            var ret = conduction == SymbolConductionTypes.FF;
-
-            return ret;
+            return conduction == SymbolConductionTypes.FF;
         }
 
         /// <summary>
