@@ -14,7 +14,7 @@ namespace EvnoVik
         /// </summary>
         /// <param name="startPoint">Coordinates of the line starting point</param>
         /// <param name="endPoint">Coordinates of the line ending point</param>
-        public LinePosition(EarSide eaiSide,
+        public LinePosition(EarSide earSide,
                             DataPosition startPoint,
                             DataPosition endPoint,
                             string curveType,
@@ -25,7 +25,7 @@ namespace EvnoVik
         {
             // Side, StartingPoint and EndingPoint must be assigned before SetTag, because SetTag
             // reads them to build the tag.
-            Side = eaiSide;
+            Side = earSide;
             StartingPoint = startPoint;
             EndingPoint = endPoint;
             Tag = SetTag(blackSF, bilateral, curveType);
