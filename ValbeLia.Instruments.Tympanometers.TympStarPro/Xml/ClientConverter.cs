@@ -1,5 +1,3 @@
-using ValbeLia.Instruments.Tympanometers.TympStarPro.Xml.One_One;
-
 namespace ValbeLia.Source.Instruments.Tympanometers.TympStarPro.Xml
 {
     using System;
