@@ -647,7 +647,7 @@ namespace ValbeLia.Source.Instruments.Tympanometers.TympStarPro.Xml
         {
             ReflexResult reflexResultOneOne = ReflexResult.DNT;
             // Enum.TryParse overwrites the out variable even when it fails, so the
-            // ReflexDataSet.DNT initial value is never returned; an unparsed value falls back to
+            // ReflexResult.DNT initial value is never returned; an unparsed value falls back to
             // NR.
             if (!Enum.TryParse((reflexResultOneZero.ToString()), out reflexResultOneOne))
             {
