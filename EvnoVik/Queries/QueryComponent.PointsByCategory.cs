@@ -101,37 +101,37 @@ namespace EvnoVik.Queries
                             if (!allowMaskUnmaskCoexist)
                             {
                                 // The Pure Tone masking value was set so supply the correct setting
-                                IEnumerable<AudTonePointRecord> airPoints0 = GetAllPointsByCategoryAndFrequencyInWorking(test, testCondition.EarSide, SignalOutputTypeDevice.AirConductor, testCondition.Masked, null, null, frequency); // Look for the current EarSide points only for AirConductor type
-                                IEnumerable<AudTonePointRecord> inserPhonePoints0 = GetAllPointsByCategoryAndFrequencyInWorking(test, testCondition.EarSide, SignalOutputTypeDevice.InsertPhone, testCondition.Masked, null, null, frequency); // InsertPhone type
-                                if (airPoints0 != null && inserPhonePoints0 != null)
+                                IEnumerable<AudTonePointRecord> pureAirPoints = GetAllPointsByCategoryAndFrequencyInWorking(test, testCondition.EarSide, SignalOutputTypeDevice.AirConductor, testCondition.Masked, null, null, frequency); // Look for the current EarSide points only for AirConductor type
+                                IEnumerable<AudTonePointRecord> pureInsertPhonePoints = GetAllPointsByCategoryAndFrequencyInWorking(test, testCondition.EarSide, SignalOutputTypeDevice.InsertPhone, testCondition.Masked, null, null, frequency); // InsertPhone type
+                                if (pureAirPoints != null && pureInsertPhonePoints != null)
                                 {
-                                    ret = airPoints0.Concat(inserPhonePoints0);
+                                    ret = pureAirPoints.Concat(pureInsertPhonePoints);
                                 }
-                                else if (inserPhonePoints0 != null)
+                                else if (pureInsertPhonePoints != null)
                                 {
-                                    ret = inserPhonePoints0;
+                                    ret = pureInsertPhonePoints;
                                 }
                                 else
                                 {
-                                    ret = airPoints0;
+                                    ret = pureAirPoints;
                                 }
                             }
                             else
                             {
                                 // Coexisting support allows for any/all of the points (mask or unmask) from any tone point types to be retrieved
-                                IEnumerable<AudTonePointRecord> airPoints0 = GetAllPointsByCategoryAndFrequencyInWorking(test, testCondition.EarSide, SignalOutputTypeDevice.AirConductor, null, null, null, frequency); // Look for the current EarSide points only for AirConductor type
-                                IEnumerable<AudTonePointRecord> inserPhonePoints0 = GetAllPointsByCategoryAndFrequencyInWorking(test, testCondition.EarSide, SignalOutputTypeDevice.InsertPhone, null, null, null, frequency); // InsertPhone type
-                                if (airPoints0 != null && inserPhonePoints0 != null)
+                                IEnumerable<AudTonePointRecord> pureAirPoints = GetAllPointsByCategoryAndFrequencyInWorking(test, testCondition.EarSide, SignalOutputTypeDevice.AirConductor, null, null, null, frequency); // Look for the current EarSide points only for AirConductor type
+                                IEnumerable<AudTonePointRecord> pureInsertPhonePoints = GetAllPointsByCategoryAndFrequencyInWorking(test, testCondition.EarSide, SignalOutputTypeDevice.InsertPhone, null, null, null, frequency); // InsertPhone type
+                                if (pureAirPoints != null && pureInsertPhonePoints != null)
                                 {
-                                    ret = airPoints0.Concat(inserPhonePoints0);
+                                    ret = pureAirPoints.Concat(pureInsertPhonePoints);
                                 }
-                                else if (inserPhonePoints0 != null)
+                                else if (pureInsertPhonePoints != null)
                                 {
-                                    ret = inserPhonePoints0;
+                                    ret = pureInsertPhonePoints;
                                 }
                                 else
                                 {
-                                    ret = airPoints0;
+                                    ret = pureAirPoints;
                                 }
                             }                            
                         }

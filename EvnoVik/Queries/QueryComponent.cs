@@ -511,10 +511,10 @@ namespace EvnoVik.Queries
         /// </summary>
         public static PtaData UpdatePtaInData(PureToneData ptData, EarSide earSide, SignalOutputTypeDevice outputType, double ptaNewVlue, bool isAC, bool addOrUpdate)
         {
-            PtaData ptData2 = null;
+            PtaData ptaEntry = null;
             if (ptData == null)
             {
-                return ptData2;
+                return ptaEntry;
             }
 
             if (ptData.PTAs != null)
@@ -523,40 +523,40 @@ namespace EvnoVik.Queries
                 {
                     // An AC lookup also matches an insert-phone entry, so an existing insert-phone
                     // PTA is updated in place rather than joined by a second air-conductor entry.
-                    ptData2 = GetACPta(ptData.PTAs, earSide);
+                    ptaEntry = GetACPta(ptData.PTAs, earSide);
                 }
                 else
                 {
                     // Only BoneConductor selects the mastoid entry; any other output type looks up
                     // the forehead entry.
-                    ptData2 = GetBCPta(ptData.PTAs, earSide, outputType == SignalOutputTypeDevice.BoneConductor);
+                    ptaEntry = GetBCPta(ptData.PTAs, earSide, outputType == SignalOutputTypeDevice.BoneConductor);
                 }
             }
 
-            if (ptData2 == null && addOrUpdate)
+            if (ptaEntry == null && addOrUpdate)
             {
-                ptData2 = new PtaData { EarSide = earSide, PtaValue = ptaNewVlue, StimulusSignalOutput = outputType };
+                ptaEntry = new PtaData { EarSide = earSide, PtaValue = ptaNewVlue, StimulusSignalOutput = outputType };
                 if (ptData.PTAs == null)
                 {
                     ptData.PTAs = new List<PtaData>();
                 }
 
-                ptData.PTAs.Add(ptData2);
+                ptData.PTAs.Add(ptaEntry);
             }
             else if (addOrUpdate)
             {
-                ptData2.PtaValue = ptaNewVlue;
+                ptaEntry.PtaValue = ptaNewVlue;
             }
-            else if (!addOrUpdate && ptData2 != null)
+            else if (!addOrUpdate && ptaEntry != null)
             {
-                ptData.PTAs.Remove(ptData2);
+                ptData.PTAs.Remove(ptaEntry);
                 if (!ptData.PTAs.Any())
                 {
                     ptData.PTAs = null;
                 }
             }
 
-            return ptData2;
+            return ptaEntry;
         }
 
         /// <summary>
