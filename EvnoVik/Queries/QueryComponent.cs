@@ -26,8 +26,7 @@ namespace EvnoVik.Queries
         {
             var relatedPoints = GetAudTonePointRdsOneTestForCharting( test, earSide, overlaidGraph);
 
-            var dtPostsions = GetDataPositions( relatedPoints, overlaidGraph);
-            return dtPostsions;
+            return GetDataPositions( relatedPoints, overlaidGraph);
         }
 
         public static List<DataPosition> GetDataPositionsForChartingInSpeechView( PureToneDataPureToneTest test, EarSide earSide, bool overlaidGraph = false)
@@ -36,15 +35,13 @@ namespace EvnoVik.Queries
             // result stays null, and GetDataPositions turns that into an empty list.
             var relatedPoints = GetAudTonePointRdsOneTestForCharting( test, earSide, overlaidGraph)?.Where( p => p.ConductionType.IsACConduction());
 
-            var dtPostsions = GetDataPositions( relatedPoints, overlaidGraph);
-            return dtPostsions;
+            return GetDataPositions( relatedPoints, overlaidGraph);
         }
 
         public static List<DataPosition> GetDataPositionsAllTestForCharting( PureToneData data, EarSide earSide, bool overlaidGraph = false)
         {
             var relatedPoints = GetAudTonePointRdsAllTestForCharting( data, earSide, overlaidGraph);
-            var dtPostsions = GetDataPositions( relatedPoints, overlaidGraph);
-            return dtPostsions;
+            return GetDataPositions( relatedPoints, overlaidGraph);
         }
 
         /// <summary>
@@ -141,10 +138,10 @@ namespace EvnoVik.Queries
         public static DataPosition GetDataPositionsFromAPoint( AudTonePointRecord dataPoint, bool overlaidGraph)
         {
             // Right-ear points are shifted by this negative value and left-ear points by the
-            // positive bcAixsOffsetR, so bone symbols of the two ears move away from each other;
+            // positive bcAixsOffsetL, so bone symbols of the two ears move away from each other;
             // the Israel symbol set spreads them further (-14/13 instead of -8/8).
-            var bcAixsOffset = SymbolSet.IsIsraelSet ? -14 : -8;
-             var bcAixsOffsetR = SymbolSet.IsIsraelSet ? 13 : 8;
+            var bcAixsOffsetR = SymbolSet.IsIsraelSet ? -14 : -8;
+             var bcAixsOffsetL = SymbolSet.IsIsraelSet ? 13 : 8;
 
             var acAixsOffsetR = -3;
             var acAixsOffsetL = 3;
@@ -153,8 +150,8 @@ namespace EvnoVik.Queries
 
             // Both values are negative and are only ever used as Y offsets. An unassigned bone
             // point with no response moves by -11, and every other shifted bone point moves by -8.
-            var tempAixsOffsetR = -8;
-            var tempAixsOffsetL = -11;
+            var bcYAixsOffset = -8;
+            var bcNoResponseYAixsOffset = -11;
 
             var xAixsOffsetFactor = 0;
             var yAixsOffset = 0;
@@ -176,11 +173,11 @@ namespace EvnoVik.Queries
                     // also has a same-kind overlap.
                     if (dataPoint.ConductionType == SymbolConductionTypes.BCForehead && !dataPoint.Wrapper.Condition.Masked && hasSameSideOverlap)
                     {
-                        yAixsOffset = tempAixsOffsetR;
+                        yAixsOffset = bcYAixsOffset;
                     }
                     else if (dataPoint.IsBCUnassigned && hasSameSideOverlap)
                     {
-                        yAixsOffset = dataPoint.TonePointStatus == PointStatus.UnassignedNoResponse ? tempAixsOffsetL : tempAixsOffsetR;
+                        yAixsOffset = dataPoint.TonePointStatus == PointStatus.UnassignedNoResponse ? bcNoResponseYAixsOffset : bcYAixsOffset;
                     }
                     else if ((hasSameSideOverlap || hasSameSideSameKindOverlap) && dataPoint.Wrapper.Condition.EarSide == EarSide.Right)
                     {
@@ -214,10 +211,10 @@ namespace EvnoVik.Queries
                         }
                         else
                         {
-                            // Every conduction type not listed above (free field and the aided, CI
-                            // and BA free-field kinds) takes the bone offset here, whichever
-                            // overlap flag triggered the branch.
-                            xAixsOffsetFactor = bcAixsOffset;
+                            // Every conduction type not listed above (the phone and bone kinds)
+                            // takes the bone offset here, whichever overlap flag triggered the
+                            // branch.
+                            xAixsOffsetFactor = bcAixsOffsetR;
                         }
                     }
                     else if ((hasSameSideOverlap || hasSameSideSameKindOverlap) && dataPoint.Wrapper.Condition.EarSide == EarSide.Left)
@@ -250,7 +247,7 @@ namespace EvnoVik.Queries
                         }
                         else
                         {
-                            xAixsOffsetFactor = bcAixsOffsetR;
+                            xAixsOffsetFactor = bcAixsOffsetL;
                         }
                     }
                 }
@@ -269,11 +266,11 @@ namespace EvnoVik.Queries
                     // flags.
                     if (dataPoint.ConductionType == SymbolConductionTypes.BCForehead && !dataPoint.Wrapper.Condition.Masked && (hasOdOverlap || hasSameSideOverlap))
                     {
-                        yAixsOffset = tempAixsOffsetR;
+                        yAixsOffset = bcYAixsOffset;
                     }
                     else if (dataPoint.IsBCUnassigned && (hasOdOverlap || hasSameSideOverlap))
                     {
-                        yAixsOffset = dataPoint.TonePointStatus == PointStatus.UnassignedNoResponse ? tempAixsOffsetL : tempAixsOffsetR;
+                        yAixsOffset = dataPoint.TonePointStatus == PointStatus.UnassignedNoResponse ? bcNoResponseYAixsOffset : bcYAixsOffset;
                     }
                     else if ((hasOdOverlap || hasOdSameKindOverlap || hasSameSideOverlap || hasSameSideSameKindOverlap) && dataPoint.Wrapper.Condition.EarSide == EarSide.Right)
                     {
@@ -303,7 +300,7 @@ namespace EvnoVik.Queries
                         }
                         else
                         {
-                            xAixsOffsetFactor = bcAixsOffset;
+                            xAixsOffsetFactor = bcAixsOffsetR;
                         }
                     }
                     else if ((hasOdOverlap || hasOdSameKindOverlap || hasSameSideOverlap || hasSameSideSameKindOverlap) && dataPoint.Wrapper.Condition.EarSide == EarSide.Left)
@@ -334,7 +331,7 @@ namespace EvnoVik.Queries
                         }
                         else
                         {
-                            xAixsOffsetFactor = bcAixsOffsetR;
+                            xAixsOffsetFactor = bcAixsOffsetL;
                         }
                     }
                 }
@@ -368,7 +365,7 @@ namespace EvnoVik.Queries
             }
 
             var bitmap = GetBitmapForPoint(dataPoint);
-            var dtPostsion = new DataPosition(
+            return new DataPosition(
                 dataPoint.StimulusFrequency,
                 dataPoint.StimulusLevel,
                 dataPoint.CreationIndex,
@@ -377,7 +374,6 @@ namespace EvnoVik.Queries
                 yAixsOffset,
                 bitmap
                 ) { Visible = visible, Tag = dataPoint.Tag };
-            return dtPostsion;
         }
 
         private static Bitmap GetBitmapForPoint( AudTonePointRecord dataPoint)
@@ -406,8 +402,7 @@ namespace EvnoVik.Queries
                }
             }
 
-            var dictObd = dict.OrderBy( i => i.Key.X).ThenBy( j => j.Key.Y).ToDictionary( p => p.Key, p => p.Value);
-            return dictObd;
+            return dict.OrderBy( i => i.Key.X).ThenBy( j => j.Key.Y).ToDictionary( p => p.Key, p => p.Value);
         }
 
         public static IEnumerable<PtaData> GetPtaDataCollection(PureToneData ptData)
@@ -424,8 +419,7 @@ namespace EvnoVik.Queries
 
             // Air conductor and insert phone both count as AC, and the first matching non-null
             // entry wins.
-            var dt = ptaDataList.FirstOrDefault(p => p != null && p.EarSide == earSide && (p.StimulusSignalOutput == SignalOutputTypeDevice.AirConductor || p.StimulusSignalOutput== SignalOutputTypeDevice.InsertPhone));
-            return dt;
+            return ptaDataList.FirstOrDefault(p => p != null && p.EarSide == earSide && (p.StimulusSignalOutput == SignalOutputTypeDevice.AirConductor || p.StimulusSignalOutput== SignalOutputTypeDevice.InsertPhone));
         }
 
         public static PtaData GetBCPta(IEnumerable<PtaData> ptaDataList, EarSide earSide, bool isMastoidBC)
@@ -517,10 +511,10 @@ namespace EvnoVik.Queries
         /// </summary>
         public static PtaData UpdatePtaInData(PureToneData ptData, EarSide earSide, SignalOutputTypeDevice outputType, double ptaNewVlue, bool isAC, bool addOrUpdate)
         {
-            PtaData ptData2 = null;
+            PtaData ptaEntry = null;
             if (ptData == null)
             {
-                return ptData2;
+                return ptaEntry;
             }
 
             if (ptData.PTAs != null)
@@ -529,40 +523,40 @@ namespace EvnoVik.Queries
                 {
                     // An AC lookup also matches an insert-phone entry, so an existing insert-phone
                     // PTA is updated in place rather than joined by a second air-conductor entry.
-                    ptData2 = GetACPta(ptData.PTAs, earSide);
+                    ptaEntry = GetACPta(ptData.PTAs, earSide);
                 }
                 else
                 {
                     // Only BoneConductor selects the mastoid entry; any other output type looks up
                     // the forehead entry.
-                    ptData2 = GetBCPta(ptData.PTAs, earSide, outputType == SignalOutputTypeDevice.BoneConductor);
+                    ptaEntry = GetBCPta(ptData.PTAs, earSide, outputType == SignalOutputTypeDevice.BoneConductor);
                 }
             }
 
-            if (ptData2 == null && addOrUpdate)
+            if (ptaEntry == null && addOrUpdate)
             {
-                ptData2 = new PtaData { EarSide = earSide, PtaValue = ptaNewVlue, StimulusSignalOutput = outputType };
+                ptaEntry = new PtaData { EarSide = earSide, PtaValue = ptaNewVlue, StimulusSignalOutput = outputType };
                 if (ptData.PTAs == null)
                 {
                     ptData.PTAs = new List<PtaData>();
                 }
 
-                ptData.PTAs.Add(ptData2);
+                ptData.PTAs.Add(ptaEntry);
             }
             else if (addOrUpdate)
             {
-                ptData2.PtaValue = ptaNewVlue;
+                ptaEntry.PtaValue = ptaNewVlue;
             }
-            else if (!addOrUpdate && ptData2 != null)
+            else if (!addOrUpdate && ptaEntry != null)
             {
-                ptData.PTAs.Remove(ptData2);
+                ptData.PTAs.Remove(ptaEntry);
                 if (!ptData.PTAs.Any())
                 {
                     ptData.PTAs = null;
                 }
             }
 
-            return ptData2;
+            return ptaEntry;
         }
 
         /// <summary>
@@ -615,8 +609,7 @@ namespace EvnoVik.Queries
                 return null;
             }
 
-            var dt = siiDataList.FirstOrDefault( p => p != null && p.EarSide == earSide);
-            return dt;
+            return siiDataList.FirstOrDefault( p => p != null && p.EarSide == earSide);
         }
 
         public static string GetSiiValue(IEnumerable<SiiData> siiDataList, EarSide earSide)
