@@ -892,18 +892,18 @@ namespace CylaRo
                         }
 
                         var clients = _clientDictionary.Keys.ToList();
-                        ClientInformation fsmClient = null;
+                        ClientInformation clientInfo = null;
                         foreach (var client in clients)
                         {
                             try
                             {
-                                fsmClient = _clientDictionary.FirstOrDefault(f => f.Key == client).Value;
-                                if (fsmClient == null)
+                                clientInfo = _clientDictionary.FirstOrDefault(f => f.Key == client).Value;
+                                if (clientInfo == null)
                                 {
                                     continue;
                                 }
 
-                                var clientCallback = _clientDictionary.FirstOrDefault(f => f.Key == fsmClient.ClientId.ToString()).Value?.ClientCallback;
+                                var clientCallback = _clientDictionary.FirstOrDefault(f => f.Key == clientInfo.ClientId.ToString()).Value?.ClientCallback;
                                 if (device.IsEnabled)
                                 {
                                     clientCallback?.OnDeviceConnectedEx(device.SerialNumber, device.Instrument);
@@ -916,9 +916,9 @@ namespace CylaRo
                             catch
                             {
                                 Log.Debug("Error notifying client of connection change.");
-                                if (fsmClient != null && fsmClient.ClientId != _instrumentServiceGuid)
+                                if (clientInfo != null && clientInfo.ClientId != _instrumentServiceGuid)
                                 {
-                                    UnRegister(fsmClient.ClientId);
+                                    UnRegister(clientInfo.ClientId);
                                 }
                             }
                         }
@@ -1167,9 +1167,9 @@ namespace CylaRo
                         return;
                     }
 
-                    var fsmClient = _clientDictionary.FirstOrDefault(f => f.Key == guid).Value;
+                    var clientInfo = _clientDictionary.FirstOrDefault(f => f.Key == guid).Value;
                     var xml = string.IsNullOrEmpty(newSession) ? null : XElement.Parse(newSession);
-                    fsmClient.ClientCallback?.OnNewDataEx(xml?.ToString() ?? "", device.Instrument);
+                    clientInfo.ClientCallback?.OnNewDataEx(xml?.ToString() ?? "", device.Instrument);
                 }
                 catch (Exception ex)
                 {
@@ -1245,27 +1245,27 @@ namespace CylaRo
 				return null;
 			}
 
-			var shelbySpiritDeviceSource = _spiritDevices.Find(x => x.Instrument == deviceId);
+			var spiritDevice = _spiritDevices.Find(x => x.Instrument == deviceId);
 
-			if (shelbySpiritDeviceSource.IsEnabled)
+			if (spiritDevice.IsEnabled)
 			{
-				return shelbySpiritDeviceSource;
+				return spiritDevice;
 			}
 
 			switch (deviceId)
 			{
 				case AudioStarProId:
-					shelbySpiritDeviceSource = _spiritDevices.Find(x => x.Instrument == AudioStarPro2Id);
+					spiritDevice = _spiritDevices.Find(x => x.Instrument == AudioStarPro2Id);
 					break;
 				case PelloId:
-					shelbySpiritDeviceSource = _spiritDevices.Find(x => x.Instrument == Pello2Id);
+					spiritDevice = _spiritDevices.Find(x => x.Instrument == Pello2Id);
 					break;
 				case TympStarProId:
-					shelbySpiritDeviceSource = _spiritDevices.Find(x => x.Instrument == TympStarPro2Id);
+					spiritDevice = _spiritDevices.Find(x => x.Instrument == TympStarPro2Id);
 					break;
 			}
 
-			return shelbySpiritDeviceSource;
+			return spiritDevice;
 		}
 
 		public DeviceDetails GetDeviceDetails(int deviceId)
@@ -1274,16 +1274,16 @@ namespace CylaRo
 
 			if (IsSpiritDevice(deviceId))
 			{
-                var shelbySpiritDeviceSource = GetSpiritDeviceSource(deviceId);
+                var spiritDevice = GetSpiritDeviceSource(deviceId);
 				try
 				{
 					details = new DeviceDetails
 					{
 						ClientId = Guid.Empty,
-                        Version = shelbySpiritDeviceSource.FirmwareVersion?.ToString() ?? string.Empty,
+                        Version = spiritDevice.FirmwareVersion?.ToString() ?? string.Empty,
 						Instrument = deviceId,
-						ProductName = shelbySpiritDeviceSource.Device?.ProductName ?? string.Empty,
-						SerialNumber = shelbySpiritDeviceSource.SerialNumber
+						ProductName = spiritDevice.Device?.ProductName ?? string.Empty,
+						SerialNumber = spiritDevice.SerialNumber
 					};
 				}
 				catch (Exception ex)
@@ -1394,9 +1394,9 @@ namespace CylaRo
 				foreach (var ixtadorPublicInterface in IxtadorPublicDeviceSources)
 				{
 					// handles the custom audiology
-					if (ixtadorPublicInterface is PcDeviceBase cDeviceBase)
+					if (ixtadorPublicInterface is PcDeviceBase pcDevice)
 					{
-						devices.Add(cDeviceBase.DeviceId);
+						devices.Add(pcDevice.DeviceId);
 					}
 				}
 
@@ -1460,10 +1460,10 @@ namespace CylaRo
 					return;
 				}
 
-                var shelbySpiritDeviceSource = GetSpiritDeviceSource(deviceId);
-				if (shelbySpiritDeviceSource != null)
+                var spiritDevice = GetSpiritDeviceSource(deviceId);
+				if (spiritDevice != null)
 				{
-                    if (shelbySpiritDeviceSource.IsEnabled)
+                    if (spiritDevice.IsEnabled)
                     {
                         Task.Run(() =>
                         {
@@ -1587,9 +1587,9 @@ namespace CylaRo
 			{
 				Console.Write(nameof(GetConnectedInstrumentIds));
 				var connectedSpirits = _spiritDevices.Where(device => device.DeviceInformation.FirmwareVersion != null && device.IsEnabled).Select(device => device.Instrument).ToList();
-				var enabledSpirits = _spiritDevices.Where(device => IsSpiritDevice(device.Instrument)).Select(device => device.Instrument).ToList();
-				var circleBDevices = _deviceIds.Except(enabledSpirits);
-				connectedSpirits.AddRange(circleBDevices);
+				var spiritDeviceIds = _spiritDevices.Where(device => IsSpiritDevice(device.Instrument)).Select(device => device.Instrument).ToList();
+				var pcDeviceIds = _deviceIds.Except(spiritDeviceIds);
+				connectedSpirits.AddRange(pcDeviceIds);
 				return connectedSpirits.Distinct().ToList();
 			}
 			catch (Exception)
@@ -1603,9 +1603,9 @@ namespace CylaRo
 		{
 			try
 			{
-				if (Mutex.TryOpenExisting(AcuityMutexName, out var m))
+				if (Mutex.TryOpenExisting(AcuityMutexName, out var acuityMutex))
 				{
-					m.Close();
+					acuityMutex.Close();
 					if (deviceId == 0 && IsProcessRunning(AcuityProcessName))
 					{
 						return true;
@@ -1634,9 +1634,9 @@ namespace CylaRo
 
 			try
 			{
-				if (Mutex.TryOpenExisting(AcuityMutexName, out var m))
+				if (Mutex.TryOpenExisting(AcuityMutexName, out var acuityMutex))
 				{
-					m.Close();
+					acuityMutex.Close();
 					if (deviceId == 0 && IsProcessRunning(AcuityProcessName))
 					{
 						var device = FindIxtadorPublicDeviceSource(AcuityAudId);
@@ -1669,29 +1669,29 @@ namespace CylaRo
 				}
 			}
 
-			var device2 = GetSpiritDeviceSource(deviceId);
+			var spiritDevice = GetSpiritDeviceSource(deviceId);
 			try
 			{
-				switch (device2.Instrument)
+				switch (spiritDevice.Instrument)
 				{
 					// Spirit II devices return the last transferred session immediately
 					case AudioStarPro2Id when deviceId == AudioStarProId:
 					case Pello2Id when deviceId == PelloId:
-						data = device2.PcRequestTransfer2() != 0 ? string.Empty : device2.SessionXml;
+						data = spiritDevice.PcRequestTransfer2() != 0 ? string.Empty : spiritDevice.SessionXml;
 						if (!String.IsNullOrEmpty(data))
 						{
-							ClearSession(device2.Instrument);
+							ClearSession(spiritDevice.Instrument);
 						}
 						break;
 					case TympStarPro2Id when deviceId == TympStarProId:
-						data = device2.PcRequestTransfer2() != 0 ? string.Empty : device2.SessionXml;
+						data = spiritDevice.PcRequestTransfer2() != 0 ? string.Empty : spiritDevice.SessionXml;
 						break;
 					default:
-						data = device2.GetCurrentXmlSession();
+						data = spiritDevice.GetCurrentXmlSession();
 						break;
 				}
 
-				switch (device2.Instrument)
+				switch (spiritDevice.Instrument)
 				{
 					// spirit II sessions need to be converted to Spirit I sessions
 					case AudioStarPro2Id when deviceId == AudioStarProId:
@@ -1701,14 +1701,14 @@ namespace CylaRo
 					case TympStarPro2Id:
 						if (deviceId == TympStarProId)
 						{
-							var x2 = XmlHelper.CreateDocument("Session");
-							x2.LoadXml(data);
+							var sessionDocument = XmlHelper.CreateDocument("Session");
+							sessionDocument.LoadXml(data);
 
-							var documentElement = x2.DocumentElement;
-							var doc = XmlHelper.SelectSingleNode(documentElement, "DateOfBirth");
-							if (doc.InnerText.Trim().Equals(string.Empty))
+							var documentElement = sessionDocument.DocumentElement;
+							var dateOfBirthNode = XmlHelper.SelectSingleNode(documentElement, "DateOfBirth");
+							if (dateOfBirthNode.InnerText.Trim().Equals(string.Empty))
 							{
-								doc.InnerText = "0001-01-01";
+								dateOfBirthNode.InnerText = "0001-01-01";
 							}
 
 							// Remove embedded TEC data from TympStar Pro reports that is
@@ -1729,7 +1729,7 @@ namespace CylaRo
 				Log.Debug($"{GetType().Name}: {System.Reflection.MethodBase.GetCurrentMethod()?.Name}", ex);
 			}
 
-			if (device2.IsEnabled)
+			if (spiritDevice.IsEnabled)
 			{
 				return data;
 			}
@@ -1763,7 +1763,7 @@ namespace CylaRo
 		public int RequestData(Guid clientId, int deviceId)
 		{
 			Log.Info($"{nameof(RequestData)} for device {deviceId}.");
-			int fResult = 0;
+			int result = 0;
 			try
 			{
 				if (!_clientDictionary.TryGetValue(clientId.ToString(), out var client))
@@ -1810,7 +1810,7 @@ namespace CylaRo
                     }
 					else
 					{
-						fResult = device.PcRequestTransfer();
+						result = device.PcRequestTransfer();
 					}
 				}
 				catch (Exception ex)
@@ -1822,7 +1822,7 @@ namespace CylaRo
 			{
 			}
 
-			return fResult;
+			return result;
 		}
 
 		public int ClearSession(int deviceId)
@@ -1835,9 +1835,9 @@ namespace CylaRo
 				{
 					if (!IsSpiritDevice(deviceId))
 					{
-						if (Mutex.TryOpenExisting(AcuityMutexName, out var m))
+						if (Mutex.TryOpenExisting(AcuityMutexName, out var acuityMutex))
 						{
-							m.Close();
+							acuityMutex.Close();
 							deviceId = AcuityAudId;
 						}
 
@@ -1880,8 +1880,8 @@ namespace CylaRo
 					return;
 				}
 
-                var shelbySpiritDeviceSource = GetSpiritDeviceSource(deviceId);
-				shelbySpiritDeviceSource.UpdateDateTime = value;
+                var spiritDevice = GetSpiritDeviceSource(deviceId);
+				spiritDevice.UpdateDateTime = value;
 			}
 			catch (Exception)
 			{
@@ -2461,9 +2461,9 @@ namespace CylaRo
 			{
 				using (var zip = new ZipFile())
 				{
-					foreach (var @file in logFiles)
+					foreach (var logFile in logFiles)
 					{
-						zip.AddFile(@file, "IXTADOR Instrument Service");
+						zip.AddFile(logFile, "IXTADOR Instrument Service");
 					}
 
 					zip.Save(zipFileName);
