@@ -158,9 +158,9 @@ namespace CylaRo
 				{
 					ReceiveTimeout = TimeSpan.MaxValue
 				};
-				var serviceEndpoint = serviceHost.AddServiceEndpoint(typeof(IDeviceService), pipeBinding, ServiceUri);
-				var discoveryEndpoint = serviceHost.AddServiceEndpoint(typeof(IIxtadorWcfDiscovery), pipeBinding, ServiceUri);
-				var autoEndpoint = serviceHost.AddServiceEndpoint(typeof(IRemoteAutomatedAudiometry), pipeBinding, ServiceUri);
+				serviceHost.AddServiceEndpoint(typeof(IDeviceService), pipeBinding, ServiceUri);
+				serviceHost.AddServiceEndpoint(typeof(IIxtadorWcfDiscovery), pipeBinding, ServiceUri);
+				serviceHost.AddServiceEndpoint(typeof(IRemoteAutomatedAudiometry), pipeBinding, ServiceUri);
 
 				serviceHost.Open();
 				OpenSucceeded = true;
@@ -853,7 +853,7 @@ namespace CylaRo
                         _reconnectTimer.Stop();
                         _reconnectTimer.Dispose();
                         _reconnectTimer = null;
-                        // Every pending reconnect runs, not only the first one's.
+                        // Every pending reconnect runs.
                         var actions = _reconnectActions.Values.ToList();
                         _reconnectActions.Clear();
                         actions.ForEach(reconnect => reconnect());
@@ -1560,7 +1560,7 @@ namespace CylaRo
 						.Where(clientInformation => clientInformation.Value.Instruments.Contains(deviceId))
 						.Select(clientInformation => clientInformation.Value)
                         .FirstOrDefault()?.NonSpiritClientInfo?.SerialNumber
-						?? (string) SpiritDeviceSource.DefaultSerialNumber;
+						?? SpiritDeviceSource.DefaultSerialNumber;
 				}
 				else // this block for the AS2, TS2, pello, RR, ssi2000, and shelby devices
 				{
@@ -2485,11 +2485,11 @@ namespace CylaRo
                 {
                     case AcuityAudId:
                         device = new AcuityAud(clientId, deviceId, serialNumber, deviceDescription, deviceVersion, deviceType, instanceId);
-                        IxtadorPublicDeviceSources.Add((IIxtadorPublicDeviceSource) device);
+                        IxtadorPublicDeviceSources.Add(device);
                         break;
                     case AcuityImpId:
                         device = new AcuityImp(clientId, deviceId, serialNumber, deviceDescription, deviceVersion, deviceType, instanceId);
-                        IxtadorPublicDeviceSources.Add((IIxtadorPublicDeviceSource) device);
+                        IxtadorPublicDeviceSources.Add(device);
                         break;
                 }
 
