@@ -416,16 +416,16 @@ namespace CylaRo
                 // Ids 1-3 and 4-6 share a list, giving three files in all.
                 switch (deviceId)
                 {
-                    case 1:
-                    case 4:
+                    case (int)IxtadorInstrumentConstants.Id.AudioStarPro:
+                    case (int)IxtadorInstrumentConstants.Id.AudioStarPro2:
                         deviceString = "AudioStarPatientList";
                         break;
-                    case 2:
-                    case 5:
+                    case (int)IxtadorInstrumentConstants.Id.TympStarPro:
+                    case (int)IxtadorInstrumentConstants.Id.TympStarPro2:
                         deviceString = "TympStarPatientList";
                         break;
-                    case 3:
-                    case 6:
+                    case (int)IxtadorInstrumentConstants.Id.Pello:
+                    case (int)IxtadorInstrumentConstants.Id.Pello2:
                         deviceString = "PelloPatientList";
                         break;
                     default:
@@ -615,8 +615,7 @@ namespace CylaRo
         {
             try
             {
-                var callback = OperationContext.Current.GetCallbackChannel<T>();
-                return callback;
+                return OperationContext.Current.GetCallbackChannel<T>();
             }
             catch (Exception)
             {

@@ -12,6 +12,7 @@ using IXTADOR.RemoteAudFramework.RemoteCommands;
 using NLog;
 using Prism.Events;
 using SyveVan;
+using ValbeLia.PublicInterface;
 using ValbeLia.Source.ValbeLia.AutomatedAudiometry;
 using ValbeLia.SpiritDeviceConnector.Instruments.DeviceConnection;
 using AudiometerVersion = ValbeLia.Source.ValbeLia.GalvoTor.AutomatedAudiometry.Version;
@@ -34,7 +35,7 @@ namespace CylaRo.AutomatedAudiometry
 		public const int InvalidData = 4;
 
 		// AudioStarPro and AudioStarPro2
-		private static readonly int[] AudiometerIds = { 1, 4 };
+		private static readonly int[] AudiometerIds = { (int)IxtadorInstrumentConstants.Id.AudioStarPro, (int)IxtadorInstrumentConstants.Id.AudioStarPro2 };
 
 		private const string SchemaFolder = "AutomatedAudiometry";
 		private const string CommandSchemaFile = "AutomatedAudiometryCommands.xsd";
