@@ -461,10 +461,10 @@ namespace CylaRo
                 }
                 // validate xml
 
-                var e = XmlPatientList.ValidatePatientList(xml);
-                if (e != null)
+                var validationError = XmlPatientList.ValidatePatientList(xml);
+                if (validationError != null)
                 {
-                    Log.Warn(e);
+                    Log.Warn(validationError);
                     Log.Info($"Method Exit: GetPatientListFile(...)");
                     callback.SavePatientList(string.Empty);
                     return;
@@ -516,29 +516,29 @@ namespace CylaRo
             Log.Info("Method Entry: CreatePatientDemographics(...)");
 
             // An unparsable id becomes Guid.Empty rather than failing the row.
-            var e = new PatientDemographics
+            var patient = new PatientDemographics
             {
-                EntityId = Guid.TryParse(fields[0], out var v) ? v : default
+                EntityId = Guid.TryParse(fields[0], out var entityId) ? entityId : default
             };
             // A short row throws IndexOutOfRange part way through; fields filled so far are kept
             // and the patient is still added.
             try
             {
-                e.Identifier = new ShortText(fields[1]);
-                e.FirstName = new ShortText(fields[2]);
-                e.LastName = new ShortText(fields[3]);
-                e.MiddleName = new ShortText(fields[4]);
+                patient.Identifier = new ShortText(fields[1]);
+                patient.FirstName = new ShortText(fields[2]);
+                patient.LastName = new ShortText(fields[3]);
+                patient.MiddleName = new ShortText(fields[4]);
                 // Numeric genders: 1 is male, 2 is female, other numbers leave the default; text
                 // values go through the enum conversion.
-                if (int.TryParse(fields[5], out var g))
+                if (int.TryParse(fields[5], out var genderNumber))
                 {
-                    switch (g)
+                    switch (genderNumber)
                     {
                         case 1:
-                            e.Gender = Gender.Male;
+                            patient.Gender = Gender.Male;
                             break;
                         case 2:
-                            e.Gender = Gender.Female;
+                            patient.Gender = Gender.Female;
                             break;
                         default:
                             break;
@@ -546,19 +546,19 @@ namespace CylaRo
                 }
                 else
                 {
-                    e.Gender = Enumeration<Gender>.Convert(fields[5]);
+                    patient.Gender = Enumeration<Gender>.Convert(fields[5]);
                 }
                 // An unparsable date leaves DateTime.MinValue.
-                DateTime.TryParse(fields[6], CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime d);
-                e.Birthdate = d;
-                e.Address1 = fields[7];
-                e.Address2 = fields[8];
-                e.ZipCode = fields[11];
-                e.City = fields[14];
-                e.State = fields[17];
-                e.Country = fields[19];
-                e.PhoneNumber = fields[20];
-                e.Email = fields[22];
+                DateTime.TryParse(fields[6], CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime birthdate);
+                patient.Birthdate = birthdate;
+                patient.Address1 = fields[7];
+                patient.Address2 = fields[8];
+                patient.ZipCode = fields[11];
+                patient.City = fields[14];
+                patient.State = fields[17];
+                patient.Country = fields[19];
+                patient.PhoneNumber = fields[20];
+                patient.Email = fields[22];
             }
             catch (Exception ex)
             {
@@ -567,7 +567,7 @@ namespace CylaRo
             }
 
             Log.Info($"Method Exit: CreatePatientDemographics(...)");
-            return e;
+            return patient;
         }
 
         public void OnServerShuttingDown()
