@@ -53,7 +53,7 @@ namespace CylaRo
 			catch (Exception ex)
 				{
 				Log.Error("Caught exception while creating AcuityImp service host", ex);
-				Console.WriteLine($"Caught exception while creating {"AcuityImp"}: {ex}");
+				Console.WriteLine($"Caught exception while creating {nameof(AcuityImp)}: {ex}");
 				return;
 				}
 
@@ -77,7 +77,7 @@ namespace CylaRo
 			catch (Exception ex)
 				{
 				Log.Error("Caught exception while starting AcuityImp service host", ex);
-				Console.WriteLine($"Caught exception while starting {"AcuityImp"}: {ex}");
+				Console.WriteLine($"Caught exception while starting {nameof(AcuityImp)}: {ex}");
 				return;
 				}
 			finally
@@ -141,8 +141,8 @@ namespace CylaRo
 				}
 			catch (Exception ex)
 				{
-				Log.Error($"Caught exception while stopping {"AcuityImp"}: {ex}");
-				Console.WriteLine($"Caught exception while stopping {"AcuityImp"}: {ex}");
+				Log.Error($"Caught exception while stopping {nameof(AcuityImp)}: {ex}");
+				Console.WriteLine($"Caught exception while stopping {nameof(AcuityImp)}: {ex}");
 				}
 			finally
 				{
