@@ -201,8 +201,7 @@ namespace CylaRo
             {
                 // Throws when the query returns no rows; UserName may be null when no one is logged on
                 // interactively.
-                var user = (string)results.Cast<ManagementBaseObject>().First()["UserName"];
-                return user;
+                return (string)results.Cast<ManagementBaseObject>().First()["UserName"];
             }
         }
 
