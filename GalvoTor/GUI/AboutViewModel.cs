@@ -7,7 +7,7 @@ namespace ValbeLia.GalvoTor.GUI
     using Properties;
 
     /// <summary>
-    /// ViewModel for AboutView.
+    /// ViewModel for AboutWindow.
     /// </summary>
     public class AboutViewModel : Framework.ViewModel
     {

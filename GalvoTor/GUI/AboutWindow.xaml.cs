@@ -4,7 +4,7 @@ namespace ValbeLia.GalvoTor.GUI
     using System.Windows;
 
     /// <summary>
-    /// Interaction logic for AboutView.xaml
+    /// Interaction logic for AboutWindow.xaml
     /// </summary>
     public partial class AboutWindow : Window
     {

@@ -12,7 +12,7 @@ namespace ValbeLia.GalvoTor.GUI
     using Properties;
 
     /// <summary>
-    /// ViewModel for LogFilesView.
+    /// ViewModel for LogFilesWindow.
     /// </summary>
     public class LogFilesViewModel : ViewModel
     {

@@ -5,7 +5,7 @@ namespace ValbeLia.GalvoTor.GUI
     using System.Windows.Controls;
 
     /// <summary>
-    /// Interaction logic for SettingsView.xaml
+    /// Interaction logic for SettingsWindow.xaml
     /// </summary>
     public partial class SettingsWindow : Window
     {

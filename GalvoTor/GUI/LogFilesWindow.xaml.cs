@@ -3,7 +3,7 @@ namespace ValbeLia.GalvoTor.GUI
     using System.Windows;
 
     /// <summary>
-    /// Interaction logic for LogFilesView.xaml
+    /// Interaction logic for LogFilesWindow.xaml
     /// </summary>
     public partial class LogFilesWindow : Window
     {
